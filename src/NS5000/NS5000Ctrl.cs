@@ -1324,6 +1324,76 @@ namespace NS5000
 
         }
 
+        // 功能：设置本地时间和日期 (:SLHH:MM:SS# 与 :SCMM/DD/YY#)
+        // 返回：两条命令都回答 '1' 返回 true;否则返回 false
+        [return: MarshalAs(UnmanagedType.U1)]
+        public static bool SetLocalTime(DateTime dt)
+        {
+            byte[] SendCmd = null;
+            byte[] SendDate = null;
+            byte cc, cd;
+            Exception e = null;
+
+            SendCmd = new byte[256];
+
+            SendCmd[0] = (byte)':';
+            SendCmd[1] = (byte)'S';
+            SendCmd[2] = (byte)'L';
+            SendCmd[3] = (byte)'0';
+            SendCmd[4] = (byte)'0';
+            SendCmd[5] = (byte)':';
+            SendCmd[6] = (byte)'0';
+            SendCmd[7] = (byte)'0';
+            SendCmd[8] = (byte)':';
+            SendCmd[9] = (byte)'0';
+            SendCmd[10] = (byte)'0';
+            SendCmd[11] = (byte)'#';
+            ToDecimal(SendCmd, 3, dt.Hour, 2);
+            ToDecimal(SendCmd, 6, dt.Minute, 2);
+            ToDecimal(SendCmd, 9, dt.Second, 2);
+
+            SendDate = new byte[256];
+
+            SendDate[0] = (byte)':';
+            SendDate[1] = (byte)'S';
+            SendDate[2] = (byte)'C';
+            SendDate[3] = (byte)'0';
+            SendDate[4] = (byte)'0';
+            SendDate[5] = (byte)'/';
+            SendDate[6] = (byte)'0';
+            SendDate[7] = (byte)'0';
+            SendDate[8] = (byte)'/';
+            SendDate[9] = (byte)'0';
+            SendDate[10] = (byte)'0';
+            SendDate[11] = (byte)'#';
+            // ToDecimal keeps the two lowest digits, so the year goes out as YY.
+            ToDecimal(SendDate, 3, dt.Month, 2);
+            ToDecimal(SendDate, 6, dt.Day, 2);
+            ToDecimal(SendDate, 9, dt.Year, 2);
+
+            Monitor.Enter(Sprt);
+            try
+            {
+                SendCommandX(SendCmd, 12);
+                cc = ReceiveOne();
+                SendCommandX(SendDate, 12);
+                cd = ReceiveOne();
+            }
+            catch (Exception err)
+            {
+                e = err;
+                Monitor.Exit(Sprt);
+                throw e;
+            }
+
+            Monitor.Exit(Sprt);
+            if (cc == '1' && cd == '1')
+                return true;
+            else
+                return false;
+
+        }
+
         // 功能：设置地理经度
         // 输入：-180<= num <= 180
         // 返回：设置成功返回 true;设置失败，返回 false

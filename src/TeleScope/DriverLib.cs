@@ -343,7 +343,7 @@ namespace TeleScope
         /// generation for COM
         /// </summary>
         /// <param name="com"></param>
-        public DriverLib(bool com)
+        public DriverLib(bool com) : this()
         {
             m_COM = com;
 
@@ -354,7 +354,7 @@ namespace TeleScope
         /// </summary>
         public DriverLib()
         {
-            // A DriverLib(true) instance sets m_COM first. Every later default construction then
+            // A DriverLib(true) instance runs this setup, then sets m_COM. Every later default construction then
             // keeps the existing static state instead of reinitialising it.
             if (m_COM == true) return;
             m_Connected = false;

@@ -1,0 +1,54 @@
+using System;
+using ASCOM.Interface;
+using ASCOMDriver;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The range checks of Telescope throw before the mount is reached, so no controller is needed.
+    /// </summary>
+    public class TelescopeRangeTests
+    {
+        private const int InvalidValueHResult = -2147220475;
+
+        private static void Rejected(Action set)
+        {
+            Exception ex = Record.Exception(set);
+            Assert.NotNull(ex);
+            Assert.Equal(InvalidValueHResult, ex.HResult);
+        }
+
+        [Fact]
+        public void TargetsAreCheckedBothWays()
+        {
+            ITelescope scope = new Telescope();
+            scope.TargetRightAscension = 0;
+            scope.TargetRightAscension = 24;
+            Assert.Equal(24, scope.TargetRightAscension);
+            Rejected(() => scope.TargetRightAscension = -0.01);
+            Rejected(() => scope.TargetRightAscension = 24.01);
+
+            scope.TargetDeclination = -90;
+            Assert.Equal(-90, scope.TargetDeclination);
+            Rejected(() => scope.TargetDeclination = 90.01);
+            Rejected(() => scope.TargetDeclination = -90.01);
+        }
+
+        [Fact]
+        public void SiteValuesOutOfRangeAreRejected()
+        {
+            ITelescope scope = new Telescope();
+            Rejected(() => scope.SiteLatitude = 90.5);
+            Rejected(() => scope.SiteLatitude = -90.5);
+            Rejected(() => scope.SiteLongitude = 180.5);
+            Rejected(() => scope.SiteLongitude = -180.5);
+
+            scope.SiteElevation = -300;
+            scope.SiteElevation = 1000;
+            Assert.Equal(1000, scope.SiteElevation);
+            Rejected(() => scope.SiteElevation = 1000.5);
+            Rejected(() => scope.SiteElevation = -300.5);
+        }
+    }
+}

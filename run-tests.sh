@@ -3,7 +3,7 @@
 #   bash run-tests.sh
 set -eu
 cd "$(dirname "$0")"
-dotnet build NS5000Z.slnx -nologo -v q -clp:ErrorsOnly
+dotnet build NS5000Z.slnx -nologo -v q "-clp:ErrorsOnly;NoSummary"
 if [ -z "${DISPLAY:-}" ]; then
     Xvfb :99 >/dev/null 2>&1 &
     export DISPLAY=:99

@@ -10,7 +10,7 @@ run=${NS5000_RUN:-/tmp/ns5000}
 mkdir -p "$run"
 if [ -f "$run/pids" ]; then kill $(cat "$run/pids") 2>/dev/null || true; fi
 gcc -shared -fPIC -O2 -o "$here/libptyioctl.so" "$here/ptyioctl.c" -ldl
-dotnet build "$here/NS5000Sim/NS5000Sim.csproj" -nologo -v q -clp:ErrorsOnly >&2
+dotnet build "$here/NS5000Sim/NS5000Sim.csproj" -nologo -v q "-clp:ErrorsOnly;NoSummary" >&2
 socat pty,raw,echo=0,link="$run/ttyDriver" pty,raw,echo=0,link="$run/ttyController" >/dev/null 2>&1 &
 echo $! > "$run/pids"
 for i in $(seq 50); do [ -e "$run/ttyController" ] && [ -e "$run/ttyDriver" ] && break; sleep 0.1; done

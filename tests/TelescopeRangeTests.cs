@@ -8,9 +8,21 @@ namespace Tests
     /// <summary>
     /// The range checks of Telescope throw before the mount is reached, so no controller is needed.
     /// </summary>
-    public class TelescopeRangeTests
+    public class TelescopeRangeTests : IDisposable
     {
         private const int InvalidValueHResult = -2147220475;
+        private ITelescope scope;
+
+        public TelescopeRangeTests()
+        {
+            Profiles.Write(null);
+            this.scope = new Telescope();
+        }
+
+        public void Dispose()
+        {
+            this.scope.Connected = false;
+        }
 
         private static void Rejected(Action set)
         {
@@ -22,7 +34,6 @@ namespace Tests
         [Fact]
         public void TargetsAreCheckedBothWays()
         {
-            ITelescope scope = new Telescope();
             scope.TargetRightAscension = 0;
             scope.TargetRightAscension = 24;
             Assert.Equal(24, scope.TargetRightAscension);
@@ -38,7 +49,6 @@ namespace Tests
         [Fact]
         public void SiteValuesOutOfRangeAreRejected()
         {
-            ITelescope scope = new Telescope();
             Rejected(() => scope.SiteLatitude = 90.5);
             Rejected(() => scope.SiteLatitude = -90.5);
             Rejected(() => scope.SiteLongitude = 180.5);

@@ -1,7 +1,7 @@
 #!/bin/bash
 # Builds everything, starts the controller stand-in and runs all the tests under Mono:
 #   bash run-tests.sh
-set -eu
+set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build NS5000Z.slnx -nologo -v q "-clp:ErrorsOnly;NoSummary"
 if [ -z "${DISPLAY:-}" ]; then

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using NS5000;
 using TeleScope;
 using Xunit;
@@ -21,6 +22,8 @@ namespace Tests
         public void Dispose()
         {
             this.drv.DisconnectEnd();
+            // A poll already running finishes before the next test's driver replaces the timer.
+            Thread.Sleep(600);
         }
 
         private void Start()

@@ -28,6 +28,8 @@ namespace Tests
         public void Dispose()
         {
             this.scope.Connected = false;
+            // A poll already running finishes before the next test's driver replaces the timer.
+            Thread.Sleep(600);
         }
 
         /// <summary>RA so many hours east of the meridian at connect time.</summary>

@@ -2,7 +2,7 @@
 # Starts the example host under Xvfb against the controller stand-in:
 #   bash example/run.sh [RA Dec [setup|about]]
 # The profile, in $NS5000_RUN/config/Aries/NS5000Z.ini, points the driver at the stand-in's port
-# (site 35N 135E, telescope parked west of the meridian). Without RA and Dec the target is two
+# (site 35N 135E, the telescope starting west of the meridian). Without RA and Dec the target is two
 # hours of hour angle west of the meridian at Dec 30, where the slew raises no question.
 set -eu
 cd "$(dirname "$0")/.."

@@ -11,7 +11,7 @@ namespace ASCOMDriver
     /// sidereal as Guide, Low and Middle, then Fast up to 32x). The tertiary axis does not move
     /// and has none.
     /// </summary>
-    [ComVisible(true), ClassInterface(ClassInterfaceType.None)]
+    [ComVisible(true), ClassInterface(ClassInterfaceType.None), Guid("5D3E680A-70EB-4F87-AA3B-BA54274E8DB1")]
     public class AxisRates : IAxisRates, IDisposable
     {
         private Rate[] m_Rates;

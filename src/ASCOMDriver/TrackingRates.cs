@@ -9,7 +9,7 @@ namespace ASCOMDriver
     /// COM-visible list of the tracking rates, indexed from 1. Sidereal is the only one, as
     /// TrackingRate always reports it.
     /// </summary>
-    [ComVisible(true), ClassInterface(ClassInterfaceType.None)]
+    [ComVisible(true), ClassInterface(ClassInterfaceType.None), Guid("8E30A66B-5365-43A5-8BDD-67C6C7A45AFE")]
     public class TrackingRates : ITrackingRates, IDisposable
     {
         private DriveRates[] m_TrackingRates;

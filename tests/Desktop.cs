@@ -1,4 +1,6 @@
+using System;
 using System.Diagnostics;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Tests
@@ -17,10 +19,31 @@ namespace Tests
             }
         }
 
-        /// <summary>Clicks the OK button of the next window that has one.</summary>
+        private static int OkButtonsShown()
+        {
+            ProcessStartInfo info = new ProcessStartInfo("xdotool", "search --onlyvisible --name \"^OK$\"") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process p = Process.Start(info))
+            {
+                string ids = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return ids.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Length;
+            }
+        }
+
+        /// <summary>
+        /// Clicks the OK button of the next window that has one, even where a window behind it
+        /// shows an OK button too: it waits for one more OK button than are shown now, then
+        /// passes over all of them and clicks the last, the one of the window on top.
+        /// </summary>
         public static Task ClickOk()
         {
-            return Task.Run(() => Xdotool("search --sync --name \"^OK$\" mousemove --window %1 20 10 click 1"));
+            int shown = OkButtonsShown();
+            return Task.Run(() =>
+            {
+                DateTime end = DateTime.Now.AddSeconds(30);
+                while (OkButtonsShown() <= shown && DateTime.Now < end) Thread.Sleep(100);
+                Xdotool("search --onlyvisible --name \"^OK$\" mousemove --window %@ 20 10 click 1");
+            });
         }
 
         /// <summary>Types new values into the Backlash dialog's boxes and clicks OK.</summary>

@@ -1,4 +1,7 @@
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
+using NS5000;
 using NS5000Z;
 using Xunit;
 
@@ -31,14 +34,41 @@ namespace Tests
             Profiles.Write(null);
             using (Backlash dialog = new Backlash(new TeleScope.MyProfile(), new TeleScope.DriverLib()))
             {
+                // Both reads fail while the port is closed: the user is warned, the boxes stay
+                // empty and OK cannot write them.
+                Task user = Desktop.ClickOk();
                 dialog.Show();
+                Assert.True(user.Wait(10000));
                 Application.DoEvents();
                 Assert.True(dialog.Visible);
-                // Both reads fail while the port is closed, and the boxes show 999.
-                Assert.Equal("999", dialog.Controls["numericUpDown1"].Text);
-                Assert.Equal("999", dialog.Controls["numericUpDown2"].Text);
+                Assert.Equal("", dialog.Controls["numericUpDown1"].Text);
+                Assert.Equal("", dialog.Controls["numericUpDown2"].Text);
+                Assert.False(dialog.Controls["button1"].Enabled);
                 dialog.Close();
             }
+        }
+
+        [Fact]
+        public void BacklashStaysOpenWhenTheWriteFails()
+        {
+            Profiles.Write(Driver.Elements);
+            TeleScope.DriverLib drv = new TeleScope.DriverLib();
+            Assert.True(drv.Connect());
+            using (Backlash dialog = new Backlash(new TeleScope.MyProfile(), drv))
+            {
+                dialog.Show();
+                Application.DoEvents();
+                // The link to the mount is lost before the user presses OK.
+                NS5000Ctrl.Close();
+                Task user = Desktop.ClickOk();
+                ((Button)dialog.Controls["button1"]).PerformClick();
+                Assert.True(user.Wait(10000));
+                Assert.True(dialog.Visible);
+                Assert.NotEqual(DialogResult.OK, dialog.DialogResult);
+                dialog.Close();
+            }
+            drv.DisconnectEnd();
+            Thread.Sleep(600);
         }
     }
 }

@@ -57,6 +57,17 @@ namespace Tests
         }
 
         [Fact]
+        public void PulseShorterThanANegativeCorrectionStillHalts()
+        {
+            this.Start();
+            this.drv.CorrectDec = -3000;
+            this.drv.PulseGuide(TelescopeDirection.North, 1000);
+            double dec = NS5000Ctrl.GetTelescopeDec();
+            Thread.Sleep(1000);
+            Assert.Equal(dec, NS5000Ctrl.GetTelescopeDec(), 4);
+        }
+
+        [Fact]
         public void GotoHomeEndsAtTheHomeAltAz()
         {
             this.Start();

@@ -75,10 +75,13 @@ namespace Tests
             NS5000Ctrl.SetTargetRA(9);
             NS5000Ctrl.SetTargetDec(80);
             Assert.True(NS5000Ctrl.SlewingTo());
+            // One bar a 5 degrees of the way left, at most 20.
+            Assert.Equal(20, NS5000Ctrl.DistnaceBars());
             Thread.Sleep(600);
             double dec = NS5000Ctrl.GetTelescopeDec();
             Assert.InRange(dec, 1, 79);
             NS5000Ctrl.HaltAllSlewing();
+            Assert.Equal(0, NS5000Ctrl.DistnaceBars());
             double halted = NS5000Ctrl.GetTelescopeDec();
             Thread.Sleep(600);
             Assert.Equal(halted, NS5000Ctrl.GetTelescopeDec(), 3);
@@ -93,7 +96,7 @@ namespace Tests
             Assert.True(NS5000Ctrl.SetLatitude(-35.25));
             Assert.Equal(-35.25, NS5000Ctrl.GetLatitude(), 3);
             Assert.True(NS5000Ctrl.SetUTCyieldTime(-5.5));
-            Assert.Equal(-5, NS5000Ctrl.GetUTCyieldTime(), 3);
+            Assert.Equal(-5.5, NS5000Ctrl.GetUTCyieldTime(), 3);
             Assert.True(NS5000Ctrl.SetLocalTime(new DateTime(2024, 3, 20, 22, 30, 0)));
             Assert.True(NS5000Ctrl.SetLocalSideral(7.5));
             Assert.Equal(7.5, NS5000Ctrl.GetLocalSidereal(), 2);

@@ -55,9 +55,10 @@ namespace Tests
             Rejected(() => scope.SiteLongitude = -180.5);
 
             scope.SiteElevation = -300;
-            scope.SiteElevation = 1000;
-            Assert.Equal(1000, scope.SiteElevation);
-            Rejected(() => scope.SiteElevation = 1000.5);
+            scope.SiteElevation = 1500;
+            Assert.Equal(1500, scope.SiteElevation);
+            scope.SiteElevation = 10000;
+            Rejected(() => scope.SiteElevation = 10000.5);
             Rejected(() => scope.SiteElevation = -300.5);
         }
     }

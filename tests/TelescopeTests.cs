@@ -157,8 +157,9 @@ namespace Tests
             this.scope.Park();
             Assert.True(this.scope.AtPark);
             Assert.False(this.scope.Slewing);
-            Assert.Equal(alt, this.scope.Altitude, 1);
-            Assert.Equal(az, this.scope.Azimuth, 1);
+            // Within 0.05 degrees: the sky turns while the park position is taken.
+            Assert.InRange(this.scope.Altitude - alt, -0.05, 0.05);
+            Assert.InRange(this.scope.Azimuth - az, -0.05, 0.05);
 
             this.scope.Unpark();
             Assert.False(this.scope.AtPark);

@@ -760,9 +760,9 @@ namespace ASCOMDriver
             }
             set
             {
-                // Elevation is accepted in metres from -300 to 1000 inclusive. Values outside that
+                // Elevation is accepted in metres from -300 to 10000 inclusive. Values outside that
                 // range throw InvalidValueException, not OutOfRangeException.
-                if ((value >= -300.0) && (value <= 1000.0))
+                if ((value >= -300.0) && (value <= 10000.0))
                 {
                     this.DrvH.SetSiteElevation(value);
                 }

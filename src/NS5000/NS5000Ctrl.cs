@@ -309,7 +309,8 @@ namespace NS5000
         private static void ToDMS(Byte[] buf, double nn, int k, [MarshalAs(UnmanagedType.U1)] bool sign)
         {
             // Each later field gets 0.005 added before truncation so that values such as 29.9999
-            // minutes become 30 and not 29.
+            // minutes become 30 and not 29. The additions are made to the whole value first, so a
+            // field that rounds up to 60 carries into the field before it.
             double twod = nn;
             int cc;
             int i, j;
@@ -330,6 +331,8 @@ namespace NS5000
             }
 
             twod = nn;
+            for (i = 1; i < k; i++)
+                twod += 0.005 / Math.Pow(60.0, i);
             for (i = 0; i < k; i++)
             {
                 cc = (int)twod;
@@ -344,7 +347,6 @@ namespace NS5000
                     cc = n;
                 }
                 twod = d * 60.0;
-                twod += 0.005;
             }
 
         }
@@ -465,6 +467,8 @@ namespace NS5000
             // rather than an error.
             if (dddf[2])
                 total = nn[0] + nn[1] / 60.0 + nn[2] / 600.0;
+            else if (dddf[1])
+                total = nn[0] + nn[1] / 10.0;
             else
                 total = nn[0] + nn[1] / 60.0 + nn[2] / 3600.0;
 
@@ -914,7 +918,7 @@ namespace NS5000
                     if (SendCmd[cc] > 0x20)
                         break;
                 }
-                sp -= cc;
+                sp -= length - 1 - cc;
                 if (sp <= 0)
                     return (0);
                 sp = (int)sp;
@@ -1243,9 +1247,9 @@ namespace NS5000
             n0 = (int)nn;
             n1 = nn - n0;
             ToDecimal(SendCmd, 4, n0, 2);
-            // Floating error can truncate the tenth down, since a fraction such as 0.3 is stored
-            // as slightly under 0.3 and times 10 it may give 2.
-            n1 = n1 * 10;
+            // A fraction such as 0.3 is stored as slightly under 0.3, so 0.005 is added before
+            // truncation to keep the tenth at 3 and not 2.
+            n1 = n1 * 10 + 0.005;
 
             n0 = (int)n1;
             ToDecimal(SendCmd, 7, n0, 1);
@@ -1741,9 +1745,9 @@ namespace NS5000
             }
 
             Monitor.Exit(Sprt);
-            // The full reply length is parsed, with one field, so "+05.5" or "-05" gives the
-            // offset in hours; only the first three integer digits of the field are used.
-            d = DMSToDouble(SendCmd, length, 1, true);
+            // The full reply length is parsed, with the hours and a tenths field, so "+05.5" or
+            // "-05" gives the offset in hours; only the first three integer digits are used.
+            d = DMSToDouble(SendCmd, length, 2, true);
             double result = d;
             return result;
         }
@@ -1775,10 +1779,9 @@ namespace NS5000
             }
 
             Monitor.Exit(Sprt);
-            // The zero ends the text only for C-style readers; GetString still decodes all 256
-            // bytes, so the string carries the trailing zero and the rest of the buffer.
+            // Only the reply before the '#' is decoded.
             SendCmd[length] = 0;
-            s = Encoding.ASCII.GetString(SendCmd);
+            s = Encoding.ASCII.GetString(SendCmd, 0, length);
             string result = s;
             return result;
         }
@@ -1811,7 +1814,7 @@ namespace NS5000
 
             Monitor.Exit(Sprt);
             SendCmd[length] = 0;
-            s = Encoding.ASCII.GetString(SendCmd);
+            s = Encoding.ASCII.GetString(SendCmd, 0, length);
             string result = s;
             return result;
         }
@@ -1847,7 +1850,7 @@ namespace NS5000
 
             Monitor.Exit(Sprt);
             SendCmd[length] = 0;
-            s = Encoding.ASCII.GetString(SendCmd);
+            s = Encoding.ASCII.GetString(SendCmd, 0, length);
             string result = s;
             return result;
         }

@@ -169,8 +169,8 @@ namespace NS5000Z
         }
 
         /// <summary>
-        /// Reads both axes from the driver when the form loads. On any failure both boxes show 999,
-        /// which is beyond the Maximum of 1000 set in InitializeComponent.
+        /// Reads both axes from the driver when the form loads. On any failure the user is warned,
+        /// both boxes are left empty and OK is disabled, so nothing unread can be written back.
         /// </summary>
         private void Backlash_Load(object sender, EventArgs e)
         {
@@ -178,7 +178,7 @@ namespace NS5000Z
             try
             {
                 // Declination is read first, so if only the right ascension read fails the
-                // declination box still gets overwritten with 999.
+                // declination box is emptied as well.
                 DecBack = DrvH.GetDecBacklash();
                 int num = DecBack;
                 this.numericUpDown1.Text = num.ToString();
@@ -189,15 +189,17 @@ namespace NS5000Z
             catch (Exception exception)
             {
                 ex = exception;
-                this.numericUpDown1.Text = "999";
-                this.numericUpDown2.Text = "999";
+                this.numericUpDown1.Text = "";
+                this.numericUpDown2.Text = "";
+                this.button1.Enabled = false;
                 string message = ex.Message;
+                DrvH.MessageWarning(message);
             }
         }
 
         /// <summary>
-        /// Writes declination and then right ascension. If the first write throws, the second is
-        /// never attempted, and the dialog still closes with OK.
+        /// Writes declination and then right ascension. If a write throws, the user is warned and
+        /// the dialog stays open; it closes with OK only when both writes went through.
         /// </summary>
         private void button1_Click(object sender, EventArgs e)
         {
@@ -215,6 +217,8 @@ namespace NS5000Z
             {
                 ex = exception;
                 string message = ex.Message;
+                DrvH.MessageWarning(message);
+                return;
             }
             this.DialogResult = DialogResult.OK;
             base.Close();

@@ -450,20 +450,20 @@ namespace TeleScope
                 }
                 // After a Reversing or NotReversing longitude shift has been used for a slew, the
                 // real site longitude and clock are restored and the mount is re-synced to the
-                // last polled RA/Dec. This happens once, on the first Moving poll that finds
-                // m_Slewing false. Errors are swallowed, so a failed restore leaves the flag
-                // already cleared.
+                // last polled RA/Dec. This happens on the first Moving poll that finds m_Slewing
+                // false. Errors are swallowed, and the flag is cleared only once the restore has
+                // gone through, so a failed restore is tried again on the next poll.
                 if (m_gomakashi == true)
                 {
                     try
                     {
-                        m_gomakashi = false;
                         NS5000.NS5000Ctrl.SetLongitude(m_SiteLongitude);
                         DateTime dt = System.DateTime.Now;
                         SetTime(dt);
                         NS5000.NS5000Ctrl.SetTargetRA(m_RA);
                         NS5000.NS5000Ctrl.SetTargetDec(m_Dec);
                         NS5000.NS5000Ctrl.Sync();
+                        m_gomakashi = false;
                     }
                     catch (Exception err)
                     {
@@ -563,14 +563,15 @@ namespace TeleScope
         {
             get
             {
-                // The getter divides by 239.34469444444446, but the setter stores the value
-                // unchanged. A value that is set therefore does not read back the same.
+                // The rate is kept in multiples of the sidereal rate, which turns one degree in
+                // 239.34469444444446 seconds; the getter gives degrees a second and the setter
+                // takes them.
                 double ret = GuideRateRA / 239.34469444444446;
                 return ret;
             }
             set
             {
-                GuideRateRA = value;
+                GuideRateRA = value * 239.34469444444446;
             }
         }
 
@@ -586,7 +587,7 @@ namespace TeleScope
             }
             set
             {
-                GuideRateDec = value;
+                GuideRateDec = value * 239.34469444444446;
             }
         }
 
@@ -811,6 +812,7 @@ namespace TeleScope
                 }
                 catch (Exception err)
                 {
+                    NS5000.NS5000Ctrl.Close();
                     MessageWarning(err.Message);
                     return false;
                 }
@@ -843,6 +845,7 @@ namespace TeleScope
                 {
                     errorEnd = err;
                     string msg = errorEnd.Message;
+                    NS5000.NS5000Ctrl.Close();
                 }
                 m_Connected = false;
             }
@@ -870,6 +873,7 @@ namespace TeleScope
                 {
                     errorEnd = err;
                     string msg = errorEnd.Message;
+                    NS5000.NS5000Ctrl.Close();
                 }
                 m_Connected = false;
             }
@@ -910,7 +914,6 @@ namespace TeleScope
             {
                 try
                 {
-                    m_gomakashi = false;
                     double tdec;
                     double tsht;
                     NS5000.NS5000Ctrl.SetLongitude(m_SiteLongitude);
@@ -921,6 +924,7 @@ namespace TeleScope
                     NS5000.NS5000Ctrl.SetTargetRA(tsht);
                     NS5000.NS5000Ctrl.SetTargetDec(tdec);
                     NS5000.NS5000Ctrl.Sync();
+                    m_gomakashi = false;
                 }
                 catch (Exception err2)
                 {
@@ -1040,9 +1044,12 @@ namespace TeleScope
             {
                 errorSync = err;
                 string msg = errorSync.Message;
+                // The local state is left as the controller has it, and the user is told.
+                timer.Change(500, timerPeriod);
+                Monitor.Exit(timer);
+                MessageWarning(msg);
+                return;
             }
-            // The local state is updated even if the controller sync threw, so the reported
-            // position can differ from the controller's.
             m_RA = RA;
             m_Dec = Dec;
             m_ReSyncRA = RA;
@@ -1465,8 +1472,7 @@ namespace TeleScope
                 case TelescopeDirection.North:
                     btdir = (byte)'n';
                     // The correction times in milliseconds are added to the requested pulse. A
-                    // negative correction can make ctime negative, and Thread.Sleep rejects
-                    // negatives other than -1.
+                    // negative correction can make ctime negative, which gives a pulse of 0 ms.
                     ctime = time + m_CorrectDec;
                     break;
                 case TelescopeDirection.South:
@@ -1489,7 +1495,7 @@ namespace TeleScope
                 NS5000.NS5000Ctrl.MoveTo(btdir);
                 // This blocks the calling thread for the whole pulse. IsPulseGuiding always
                 // reports false, including during this time.
-                System.Threading.Thread.Sleep(ctime);
+                System.Threading.Thread.Sleep(Math.Max(ctime, 0));
                 NS5000.NS5000Ctrl.HaltSlewing(btdir);
             }
             catch (Exception err2)
@@ -2195,7 +2201,7 @@ namespace TeleScope
             {
                 err = err2;
                 string msg = err.Message;
-                n = 999;
+                throw;
             }
             return n;
         }
@@ -2212,7 +2218,7 @@ namespace TeleScope
             {
                 err = err2;
                 string msg = err.Message;
-                n = 999;
+                throw;
             }
             return n;
         }
@@ -2228,6 +2234,7 @@ namespace TeleScope
             {
                 err = err2;
                 string msg = err.Message;
+                throw;
             }
         }
 
@@ -2242,6 +2249,7 @@ namespace TeleScope
             {
                 err = err2;
                 string msg = err.Message;
+                throw;
             }
         }
 

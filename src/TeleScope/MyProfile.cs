@@ -90,9 +90,10 @@ namespace TeleScope {
                 string iniFile = Path.GetFileNameWithoutExtension(myAssembly.Location);
                 iniDir = Path.Combine(iniDir, iniFile + ".ini");
                 XmlSerializer serializer = new XmlSerializer(mp.GetType());
-                FileStream filestream = new FileStream(iniDir, FileMode.Create);
-                serializer.Serialize(filestream, mp);
-                filestream.Close();
+                using (FileStream filestream = new FileStream(iniDir, FileMode.Create))
+                {
+                    serializer.Serialize(filestream, mp);
+                }
             }
             catch (Exception ex)
             {

@@ -75,7 +75,7 @@ namespace Tests
             NS5000Ctrl.SetTargetRA(9);
             NS5000Ctrl.SetTargetDec(80);
             Assert.True(NS5000Ctrl.SlewingTo());
-            // One bar a 5 degrees of the way left, at most 20.
+            // One bar for each 5 degrees still to go, at most 20.
             Assert.Equal(20, NS5000Ctrl.DistnaceBars());
             Thread.Sleep(600);
             double dec = NS5000Ctrl.GetTelescopeDec();

@@ -76,12 +76,12 @@ namespace Tests
             NS5000Ctrl.SetTargetDec(80);
             Assert.True(NS5000Ctrl.SlewingTo());
             // One bar for each 5 degrees still to go, at most 20.
-            Assert.Equal(20, NS5000Ctrl.DistnaceBars());
+            Assert.Equal(20, NS5000Ctrl.DistanceBars());
             Thread.Sleep(600);
             double dec = NS5000Ctrl.GetTelescopeDec();
             Assert.InRange(dec, 1, 79);
             NS5000Ctrl.HaltAllSlewing();
-            Assert.Equal(0, NS5000Ctrl.DistnaceBars());
+            Assert.Equal(0, NS5000Ctrl.DistanceBars());
             double halted = NS5000Ctrl.GetTelescopeDec();
             Thread.Sleep(600);
             Assert.Equal(halted, NS5000Ctrl.GetTelescopeDec(), 3);
@@ -95,17 +95,17 @@ namespace Tests
             Assert.Equal(225.5, NS5000Ctrl.GetLongitude(), 3);
             Assert.True(NS5000Ctrl.SetLatitude(-35.25));
             Assert.Equal(-35.25, NS5000Ctrl.GetLatitude(), 3);
-            Assert.True(NS5000Ctrl.SetUTCyieldTime(-5.5));
-            Assert.Equal(-5.5, NS5000Ctrl.GetUTCyieldTime(), 3);
+            Assert.True(NS5000Ctrl.SetUTCOffset(-5.5));
+            Assert.Equal(-5.5, NS5000Ctrl.GetUTCOffset(), 3);
             Assert.True(NS5000Ctrl.SetLocalTime(new DateTime(2024, 3, 20, 22, 30, 0)));
-            Assert.True(NS5000Ctrl.SetLocalSideral(7.5));
+            Assert.True(NS5000Ctrl.SetLocalSidereal(7.5));
             Assert.Equal(7.5, NS5000Ctrl.GetLocalSidereal(), 2);
 
             // Refused before anything is sent: the controller keeps the values it had.
             Assert.False(NS5000Ctrl.SetLongitude(200));
             Assert.False(NS5000Ctrl.SetLatitude(90.5));
-            Assert.False(NS5000Ctrl.SetUTCyieldTime(24.5));
-            Assert.False(NS5000Ctrl.SetLocalSideral(24));
+            Assert.False(NS5000Ctrl.SetUTCOffset(24.5));
+            Assert.False(NS5000Ctrl.SetLocalSidereal(24));
             Assert.Equal(225.5, NS5000Ctrl.GetLongitude(), 3);
             Assert.Equal(-35.25, NS5000Ctrl.GetLatitude(), 3);
         }

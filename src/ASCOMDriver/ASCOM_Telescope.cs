@@ -19,7 +19,7 @@ namespace ASCOMDriver
 
         /// <summary>
         /// One AxisRates entry is made for each of the three axes, and the array index matches the
-        /// TelescopeAxes order. DirectoryRelease depends on exactly three entries.
+        /// TelescopeAxes order. ReleaseRates depends on exactly three entries.
         /// </summary>
         public Telescope()
         {
@@ -58,7 +58,7 @@ namespace ASCOMDriver
         /// Disposes the tracking rates and all three axis rate objects, then nulls the array.
         /// Calling it twice would index a null array and throw.
         /// </summary>
-        private void DirectoryRelease()
+        private void ReleaseRates()
         {
             IDisposable disposable1;
             IDisposable disposable2;
@@ -115,7 +115,7 @@ namespace ASCOMDriver
         {
             if (disposing)
             {
-                this.DirectoryRelease();
+                this.ReleaseRates();
             }
         }
 

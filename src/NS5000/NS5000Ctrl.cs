@@ -872,7 +872,7 @@ namespace NS5000
             }
         }
         // 获取距离下颗亮星的距离
-        public static int DistnaceBars()
+        public static int DistanceBars()
         {
             int cc;
             byte[] SendCmd = null;
@@ -1213,7 +1213,7 @@ namespace NS5000
         // 输入：-24 < num < 24
         // 返回：设置成功返回 true;设置失败，返回 false
         [return: MarshalAs(UnmanagedType.U1)]
-        public static bool SetUTCyieldTime(double nn)
+        public static bool SetUTCOffset(double nn)
         {
 
             byte[] SendCmd = null;
@@ -1280,7 +1280,7 @@ namespace NS5000
         // 返回：设置成功返回 true;设置失败，返回 false
         //newSiderealTime From (00:00:00) To (24:00:00)
         [return: MarshalAs(UnmanagedType.U1)]
-        public static bool SetLocalSideral(double nn)
+        public static bool SetLocalSidereal(double nn)
         {
             byte[] SendCmd = null;
             byte cc;
@@ -1719,7 +1719,7 @@ namespace NS5000
             return result;
         }
 
-        public static double GetUTCyieldTime()
+        public static double GetUTCOffset()
         {
             byte[] SendCmd = null;
             int length;

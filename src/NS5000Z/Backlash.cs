@@ -27,7 +27,7 @@ namespace NS5000Z
         private NumericUpDown numericUpDown2;
         private static int RABack;
 
-        public Backlash(TeleScope.MyProfile resource, TeleScope.DriverLib driver)
+        public Backlash(TeleScope.MyProfile profile, TeleScope.DriverLib driver)
         {
             // If InitializeComponent throws, the flag stays false and the finally block disposes
             // the half-built form before the exception propagates.
@@ -36,7 +36,7 @@ namespace NS5000Z
             {
                 this.InitializeComponent();
                 DrvH = driver;
-                MyPro = resource;
+                MyPro = profile;
                 flag = true;
             }
             finally

@@ -207,14 +207,14 @@ namespace TeleScope
         static private double m_ResMlt;
 
         /// <summary>
-        /// NS5000's head magic to coordinate.
+        /// The controller holds a shifted longitude for a slew; the real one is still to be restored.
         /// </summary>
-        static private bool m_gomakashi;
+        static private bool m_LongitudeShifted;
 
         /// <summary>
         /// Dec reverse motor when Dec position reversing
         /// </summary>
-        static private bool m_ReversDecMotor;
+        static private bool m_ReverseDecMotor;
 
         /// <summary>
         /// Dec motor polarity storage parameter
@@ -379,8 +379,8 @@ namespace TeleScope
             m_SettleTime = 2;
             m_Noninverted = false;
             m_InvertCheck = false;
-            m_gomakashi = false;
-            m_ReversDecMotor = false;
+            m_LongitudeShifted = false;
+            m_ReverseDecMotor = false;
             Mypro = new MyProfile();
             // GetProfile reads through the existing Mypro, so a fresh object is needed first.
             Mypro = GetProfile();
@@ -453,7 +453,7 @@ namespace TeleScope
                 // last polled RA/Dec. This happens on the first Moving poll that finds m_Slewing
                 // false. Errors are swallowed, and the flag is cleared only once the restore has
                 // gone through, so a failed restore is tried again on the next poll.
-                if (m_gomakashi == true)
+                if (m_LongitudeShifted == true)
                 {
                     try
                     {
@@ -463,7 +463,7 @@ namespace TeleScope
                         NS5000.NS5000Ctrl.SetTargetRA(m_RA);
                         NS5000.NS5000Ctrl.SetTargetDec(m_Dec);
                         NS5000.NS5000Ctrl.Sync();
-                        m_gomakashi = false;
+                        m_LongitudeShifted = false;
                     }
                     catch (Exception err)
                     {
@@ -910,21 +910,21 @@ namespace TeleScope
             m_TickTime = System.Environment.TickCount & int.MaxValue;
             // This is the same restore as in Moving, except it re-syncs to the position read back
             // from the controller, because m_RA may be stale after a halt.
-            if (m_gomakashi == true)
+            if (m_LongitudeShifted == true)
             {
                 try
                 {
                     double tdec;
-                    double tsht;
+                    double tra;
                     NS5000.NS5000Ctrl.SetLongitude(m_SiteLongitude);
                     DateTime dt = System.DateTime.Now;
                     SetTime(dt);
-                    tsht = NS5000.NS5000Ctrl.GetTelescopeRA();
+                    tra = NS5000.NS5000Ctrl.GetTelescopeRA();
                     tdec = NS5000.NS5000Ctrl.GetTelescopeDec();
-                    NS5000.NS5000Ctrl.SetTargetRA(tsht);
+                    NS5000.NS5000Ctrl.SetTargetRA(tra);
                     NS5000.NS5000Ctrl.SetTargetDec(tdec);
                     NS5000.NS5000Ctrl.Sync();
-                    m_gomakashi = false;
+                    m_LongitudeShifted = false;
                 }
                 catch (Exception err2)
                 {
@@ -1827,7 +1827,7 @@ namespace TeleScope
                 DecMotor();
                 SetCurrentCo();
             }
-            byte bdir_she;
+            byte bdir_max;
             byte bdir_min;
 
             byte bdir_ra;
@@ -1871,7 +1871,7 @@ namespace TeleScope
             if (Time_RA > Time_Dec)
             {
                 bdir_min = bdir_dec;
-                bdir_she = bdir_ra;
+                bdir_max = bdir_ra;
 
                 isht = iDec;
                 iResid = iRA - iDec;
@@ -1879,7 +1879,7 @@ namespace TeleScope
             else
             {
                 bdir_min = bdir_ra;
-                bdir_she = bdir_dec;
+                bdir_max = bdir_dec;
 
                 isht = iRA;
                 iResid = iDec - iRA;
@@ -1889,11 +1889,11 @@ namespace TeleScope
             {
                 NS5000.NS5000Ctrl.SetSlewRate((byte)'C');
                 NS5000.NS5000Ctrl.MoveTo(bdir_min);
-                NS5000.NS5000Ctrl.MoveTo(bdir_she);
+                NS5000.NS5000Ctrl.MoveTo(bdir_max);
                 System.Threading.Thread.Sleep(isht);
                 NS5000.NS5000Ctrl.HaltSlewing(bdir_min);
                 if (iResid > 0) System.Threading.Thread.Sleep(iResid);
-                NS5000.NS5000Ctrl.HaltSlewing(bdir_she);
+                NS5000.NS5000Ctrl.HaltSlewing(bdir_max);
                 // A final halt of all axes follows even on success, so no axis keeps moving if a
                 // single-axis halt was missed.
                 NS5000.NS5000Ctrl.HaltAllSlewing();
@@ -2259,13 +2259,13 @@ namespace TeleScope
                     MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
         }
         public DialogResult MessageChecking(string str, string title,
-            MessageBoxButtons BixButtons, MessageBoxIcon BoxIcon, MessageBoxDefaultButton DefaultButton)
+            MessageBoxButtons BoxButtons, MessageBoxIcon BoxIcon, MessageBoxDefaultButton DefaultButton)
         {
             DialogResult returnValue;
             if (MsgOpt == true)
-                returnValue = MessageBox.Show(str, title, BixButtons, BoxIcon, DefaultButton);
+                returnValue = MessageBox.Show(str, title, BoxButtons, BoxIcon, DefaultButton);
             else
-                returnValue = MessageBox.Show(str, title, BixButtons, BoxIcon, DefaultButton, MessageBoxOptions.DefaultDesktopOnly);
+                returnValue = MessageBox.Show(str, title, BoxButtons, BoxIcon, DefaultButton, MessageBoxOptions.DefaultDesktopOnly);
             return returnValue;
         }
 
@@ -2468,7 +2468,7 @@ namespace TeleScope
             Exception err = null;
             try
             {
-                NS5000.NS5000Ctrl.SetUTCyieldTime(m_Timezone);
+                NS5000.NS5000Ctrl.SetUTCOffset(m_Timezone);
                 NS5000.NS5000Ctrl.SetLocalTime(dt);
             }
             catch (Exception err2)
@@ -2737,8 +2737,8 @@ namespace TeleScope
                 // The longitude sent to the controller is shifted by a*15 and wrapped into
                 // -180..180, then the current RA/Dec is re-synced under that shifted longitude.
                 // For example, site 135, a=1.5 gives 112.5; site -170, a=1 gives -185, which wraps
-                // to 175. Setting m_gomakashi makes Moving or AbortMove restore the real longitude
-                // and re-sync afterwards.
+                // to 175. Setting m_LongitudeShifted makes Moving or AbortMove restore the real
+                // longitude and re-sync afterwards.
                 lon = m_SiteLongitude - a * 15; if (lon < -180) lon = lon + 360; if (lon > 180) lon = lon - 360;
                 NS5000.NS5000Ctrl.SetLongitude(lon);
                 DateTime dt = System.DateTime.Now;
@@ -2746,7 +2746,7 @@ namespace TeleScope
                 NS5000.NS5000Ctrl.SetTargetRA(m_RA);
                 NS5000.NS5000Ctrl.SetTargetDec(m_Dec);
                 NS5000.NS5000Ctrl.Sync();
-                m_gomakashi = true;
+                m_LongitudeShifted = true;
             }
             catch (Exception err2)
             {
@@ -2808,7 +2808,7 @@ namespace TeleScope
                 NS5000.NS5000Ctrl.SetTargetRA(m_RA);
                 NS5000.NS5000Ctrl.SetTargetDec(m_Dec);
                 NS5000.NS5000Ctrl.Sync();
-                m_gomakashi = true;
+                m_LongitudeShifted = true;
             }
             catch (Exception err2)
             {

@@ -264,7 +264,7 @@ namespace TeleScope {
         private static double ToSiderealTime(ValueType utc)
         {
             double ret, s2;
-            double t = ToJuliusDate(utc);
+            double t = ToJulianDate(utc);
             // s2 counts days from JD 2440000.5. Sidereal time advances 1.00273781 turns per solar
             // day, and the result is in hours, reduced below 24.
             s2 = t - 2440000.5;

@@ -1,6 +1,5 @@
 using System;
 using System.IO.Ports;
-using System.Runtime.InteropServices;
 using System.Threading;
 using System.Text;
 
@@ -306,7 +305,7 @@ namespace NS5000
         /// Writes k two-digit fields into buf ending at offsets p+4, p+7, p+10, so the caller's
         /// template must already hold the separators and the trailing '#'.
         /// </summary>
-        private static void ToDMS(Byte[] buf, double nn, int k, [MarshalAs(UnmanagedType.U1)] bool sign)
+        private static void ToDMS(Byte[] buf, double nn, int k, bool sign)
         {
             // Each later field gets 0.005 added before truncation so that values such as 29.9999
             // minutes become 30 and not 29. The additions are made to the whole value first, so a
@@ -385,7 +384,7 @@ namespace NS5000
         /// Parses up to k numeric fields from buf[0..leng), where any non-digit ends a field and
         /// '.' marks the next field as a tenths value.
         /// </summary>
-        private static double DMSToDouble(Byte[] buf, int leng, int k, [MarshalAs(UnmanagedType.U1)] bool sign)
+        private static double DMSToDouble(Byte[] buf, int leng, int k, bool sign)
         {
             // If the third field follows a '.', as in "12:30.5", it counts as tenths of a minute:
             // 12 + 30/60 + 5/600 = 12.50833.
@@ -533,7 +532,6 @@ namespace NS5000
         /// When the port is already open, this returns true only for the same name, and the open
         /// port is never switched to another one.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public static bool Open(string pname)
         {
             Exception e = null;
@@ -689,7 +687,6 @@ namespace NS5000
         /// Uses the same :GR# query as GetTelescopeRA and decides the format from the reply length:
         /// more than 7 bytes before '#' counts as the long format.
         /// </summary>
-        [return: MarshalAs(UnmanagedType.U1)]
         public static bool GetLongFormat()
         {
             byte[] SendCmd = null;
@@ -744,7 +741,6 @@ namespace NS5000
             Monitor.Exit(Sprt);
         }
         // 获取时间显示的格式
-        [return: MarshalAs(UnmanagedType.U1)]
         public static bool GetTimeFormat()
         {
             byte[] SendCmd = null;
@@ -832,7 +828,6 @@ namespace NS5000
             Monitor.Exit(Sprt);
         }
         // 获取是否在运动， true 表示是
-        [return: MarshalAs(UnmanagedType.U1)]
         public static bool SlewingTo()
         {
             byte[] SendCmd = null;
@@ -1212,7 +1207,6 @@ namespace NS5000
         // 功能：设置UTC和本地恒星时间差
         // 输入：-24 < num < 24
         // 返回：设置成功返回 true;设置失败，返回 false
-        [return: MarshalAs(UnmanagedType.U1)]
         public static bool SetUTCOffset(double nn)
         {
 
@@ -1279,7 +1273,6 @@ namespace NS5000
         // 输入：0 <= nn < 24
         // 返回：设置成功返回 true;设置失败，返回 false
         //newSiderealTime From (00:00:00) To (24:00:00)
-        [return: MarshalAs(UnmanagedType.U1)]
         public static bool SetLocalSidereal(double nn)
         {
             byte[] SendCmd = null;
@@ -1330,7 +1323,6 @@ namespace NS5000
 
         // 功能：设置本地时间和日期 (:SLHH:MM:SS# 与 :SCMM/DD/YY#)
         // 返回：两条命令都回答 '1' 返回 true;否则返回 false
-        [return: MarshalAs(UnmanagedType.U1)]
         public static bool SetLocalTime(DateTime dt)
         {
             byte[] SendCmd = null;
@@ -1401,7 +1393,6 @@ namespace NS5000
         // 功能：设置地理经度
         // 输入：-180<= num <= 180
         // 返回：设置成功返回 true;设置失败，返回 false
-        [return: MarshalAs(UnmanagedType.U1)]
         public static bool SetLongitude(double nn)
         {
             byte[] SendCmd = null;
@@ -1466,7 +1457,6 @@ namespace NS5000
         // 功能：设置当地纬度
         // 输入： -90  <= nn <= 90
         // 返回：设置成功返回 true;设置失败，返回 false
-        [return: MarshalAs(UnmanagedType.U1)]
         public static bool SetLatitude(double nn)
         {
             byte[] SendCmd = null;
@@ -1516,7 +1506,6 @@ namespace NS5000
         // 功能：设置目的天体赤纬
         // 输入： -90  <= nn <= 90
         // 返回：设置成功返回 true;设置失败，返回 false
-        [return: MarshalAs(UnmanagedType.U1)]
         public static bool SetTargetDec(double nn)
         {
             byte[] SendCmd = null;
@@ -1568,7 +1557,6 @@ namespace NS5000
         // 功能：设置目的天体的赤经
         // 输入：0 <= nn < 24
         // 返回：设置成功返回 true;设置失败，返回 false
-        [return: MarshalAs(UnmanagedType.U1)]
         public static bool SetTargetRA(double nn)
         {
             byte[] SendCmd = null;
@@ -1617,8 +1605,7 @@ namespace NS5000
         // 功能：启停马达驱动器
         // 输入：true 表示启动， false 表示暂停
         // 返回： true 表示启动， false 表示暂停
-        [return: MarshalAs(UnmanagedType.U1)]
-        public static bool MotorDrive([MarshalAs(UnmanagedType.U1)] bool st)
+        public static bool MotorDrive(bool st)
         {
             byte[] SendCmd = null;
             Exception e = null;
@@ -2000,8 +1987,7 @@ namespace NS5000
         // 功能：启、停马达驱动器
         // 输入：true 表示启动， false 表示暂停
         // 返回：true 表示启动， false 表示暂停
-        [return: MarshalAs(UnmanagedType.U1)]
-        public static bool NS_MotorDrive([MarshalAs(UnmanagedType.U1)] bool st)
+        public static bool NS_MotorDrive(bool st)
         {
             byte[] SendCmd = null;
             byte p;
@@ -2196,7 +2182,6 @@ namespace NS5000
         // 功能：方位/EW方向追星是否分开
         // 返回：方位/EW方向追星是否分开, true 表示分开
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public static bool NS_GetDecMotor()
         {
             byte[] SendCmd = null;
@@ -2237,7 +2222,7 @@ namespace NS5000
         // 功能：方位/EW方向追星分开或用一个控制
         // 输入：true 表示分开
 
-        public static void NS_SetDecMotor([MarshalAs(UnmanagedType.U1)] bool e)
+        public static void NS_SetDecMotor(bool e)
         {
             byte[] SendCmd = null;
             Exception err = null;

@@ -20,9 +20,6 @@ namespace NS5000
 
         private static void SendCommand(ref byte[] szCmd, int length)
         {
-            Exception e = null;
-            string s = "";
-
             if (!OpenFlag)
             {
                 throw new ArgumentException("not connect");
@@ -34,10 +31,7 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
-                s = String.Format("{0}", e);
-                if (s != "")
-                    throw e;
+                throw err;
             }
         }
 
@@ -48,8 +42,6 @@ namespace NS5000
         private static int ReceiveInfo(ref byte[] szpInfo)
         {
             int cc;
-            Exception e = null;
-            string s = "";
 
             if (!OpenFlag)
             {
@@ -65,10 +57,7 @@ namespace NS5000
                 }
                 catch (Exception err)
                 {
-                    e = err;
-                    s = String.Format("{0}", e);
-                    if (s != "")
-                        throw e;
+                    throw err;
                 }
                 if (szpInfo[cc] == 0x23)
                     break;
@@ -78,8 +67,6 @@ namespace NS5000
 
         private static void SendCommandX(byte[] szCmd, int length)
         {
-            Exception e = null;
-            string s = "";
             if (!OpenFlag)
             {
                 throw new ArgumentException("not connect");
@@ -91,18 +78,13 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
-                s = String.Format("{0}", e);
-                if (s != "")
-                    throw e;
+                throw err;
             }
         }
 
         private static int ReceiveInfoX(byte[] szpInfo)
         {
             int cc;
-            Exception e = null;
-            string s = "";
 
             if (!OpenFlag)
             {
@@ -118,10 +100,7 @@ namespace NS5000
                 }
                 catch (Exception err)
                 {
-                    e = err;
-                    s = String.Format("{0}", e);
-                    if (s != "")
-                        throw e;
+                    throw err;
                 }
                 if (szpInfo[cc] == 0x23)
                     break;
@@ -131,8 +110,6 @@ namespace NS5000
 
         private static void SendString(string str)
         {
-            Exception e = null;
-            string s = "";
             if (!OpenFlag)
             {
                 throw new ArgumentException("not connect");
@@ -144,10 +121,7 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
-                s = String.Format("{0}", e);
-                if (s != "")
-                    throw e;
+                throw err;
             }
         }
 
@@ -159,8 +133,6 @@ namespace NS5000
         {
             int cc;
             char[] buf;
-            Exception e = null;
-            string s = "";
             buf = new char[256];
             if (!OpenFlag)
             {
@@ -175,17 +147,13 @@ namespace NS5000
                 }
                 catch (Exception err)
                 {
-                    e = err;
-                    s = String.Format("{0}", e);
-                    if (s != "")
-                        throw e;
+                    throw err;
                 }
                 if (buf[cc] == '#')
                     break;
             }
             buf[cc] = '\0';
-            string t = new string(buf, 0, cc);
-            return t;
+            return new string(buf, 0, cc);
         }
 
         /// <summary>
@@ -194,29 +162,22 @@ namespace NS5000
         /// </summary>
         private static byte ReceiveOne()
         {
-            Exception e = null;
-            string s = "";
-
             if (!OpenFlag)
             {
                 throw new ArgumentException("not connect");
             }
 
-            sbyte value = 0;
+            byte value = 0;
             try
             {
-                value = (sbyte)Sprt.ReadChar();
+                value = (byte)Sprt.ReadChar();
             }
             catch (Exception err)
             {
-                e = err;
-                s = String.Format("{0}", e);
-                if (s != "")
-                    throw e;
+                throw err;
             }
 
-            byte bvalue = (byte)value;
-            return bvalue;
+            return value;
         }
 
         /// <summary>
@@ -231,8 +192,7 @@ namespace NS5000
             }
             else if (cc >= 0x30 && cc <= 0x39)
             {
-                int k = (cc - 0x30);
-                return k;
+                return cc - 0x30;
             }
             else
             {
@@ -251,8 +211,7 @@ namespace NS5000
             }
             else if (cc >= 0x30 && cc <= 0x39)
             {
-                int k = (cc - 0x30);
-                return k;
+                return cc - 0x30;
             }
             else
             {
@@ -264,18 +223,15 @@ namespace NS5000
         {
             if (cc >= 0x30 && cc <= 0x39)
             {
-                int k = cc - 0x30;
-                return k;
+                return cc - 0x30;
             }
             else if (cc >= 0x41 && cc <= 0x46)
             {
-                int k = cc - 0x41 + 10;
-                return (k);
+                return cc - 0x41 + 10;
             }
             else if (cc >= 0x61 && cc <= 0x66)
             {
-                int k = cc - 0x61 + 10;
-                return (k);
+                return cc - 0x61 + 10;
             }
             else
             {
@@ -534,8 +490,6 @@ namespace NS5000
         /// </summary>
         public static bool Open(string pname)
         {
-            Exception e = null;
-            string s = "";
             if (OpenFlag)
             {
                 if (String.Compare(pname, PortName) == 0)
@@ -556,10 +510,8 @@ namespace NS5000
                 {
                     Sprt.Open();
                 }
-                catch (Exception err)
+                catch (Exception)
                 {
-                    e = err;
-                    s = e.Message;
                     return false;
                 }
 
@@ -581,8 +533,6 @@ namespace NS5000
         /// </summary>
         public static void Close()
         {
-            Exception e = null;
-
             if (OpenFlag)
             {
                 Monitor.Enter(Sprt);
@@ -590,10 +540,8 @@ namespace NS5000
                 {
                     Sprt.Close();
                 }
-                catch (Exception err)
+                catch (Exception)
                 {
-                    e = err;
-                    string s = e.Message;
                 }
                 OpenFlag = false;
                 Monitor.Exit(Sprt);
@@ -607,8 +555,6 @@ namespace NS5000
         /// </summary>
         public static void ClearBuffers()
         {
-            Exception e = null;
-
             Monitor.Enter(Sprt);
             try
             {
@@ -617,9 +563,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
         }
@@ -632,7 +577,6 @@ namespace NS5000
         public static int AlignmentQuery()
         {
             byte[] SendCmd = null;
-            Exception e = null;
 
             SendCmd = new byte[256];
             SendCmd[0] = 0x06;
@@ -647,9 +591,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
             return (val);
@@ -658,7 +601,6 @@ namespace NS5000
         public static void AlignmentSet(byte cc)
         {
             byte[] SendCmd = null;
-            Exception e = null;
 
             SendCmd = new byte[256];
 
@@ -673,9 +615,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
             // The 1 s sleep runs after the lock is released and gives the device time before the
@@ -691,7 +632,6 @@ namespace NS5000
         {
             byte[] SendCmd = null;
             int length;
-            Exception e = null;
 
             SendCmd = new byte[256];
 
@@ -707,9 +647,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
             if (length <= 7)
@@ -721,7 +660,6 @@ namespace NS5000
         public static void TogLongFormat()
         {
             byte[] SendCmd = null;
-            Exception e = null;
 
             SendCmd = new byte[256];
             SendCmd[0] = (byte)':';
@@ -734,9 +672,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
         }
@@ -745,7 +682,6 @@ namespace NS5000
         {
             byte[] SendCmd = null;
             int length;
-            Exception e = null;
 
             SendCmd = new byte[256];
 
@@ -761,9 +697,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
             // The first two reply characters are read as a two-digit decimal number; "12" gives
@@ -778,7 +713,6 @@ namespace NS5000
         public static void TogTimeFormat()
         {
             byte[] SendCmd = null;
-            Exception e = null;
 
             SendCmd = new byte[256];
             SendCmd[0] = (byte)':';
@@ -791,9 +725,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
         }
@@ -805,8 +738,6 @@ namespace NS5000
         public static void Sync()
         {
             byte[] SendCmd = null;
-            Exception e = null;
-            int t;
             SendCmd = new byte[256];
             SendCmd[0] = (byte)':';
             SendCmd[1] = (byte)'C';
@@ -816,13 +747,12 @@ namespace NS5000
             try
             {
                 SendCommandX(SendCmd, 4);
-                t = ReceiveInfoX(SendCmd);
+                ReceiveInfoX(SendCmd);
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
@@ -832,7 +762,6 @@ namespace NS5000
         {
             byte[] SendCmd = null;
             byte cc;
-            Exception e = null;
 
             SendCmd = new byte[256];
             SendCmd[0] = (byte)':';
@@ -861,9 +790,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
         }
         // 获取距离下颗亮星的距离
@@ -872,7 +800,6 @@ namespace NS5000
             int cc;
             byte[] SendCmd = null;
             int length, sp;
-            Exception e = null;
 
             // The 2048-byte buffer does not change the limit, because ReceiveInfoX still stops
             // after 256 bytes.
@@ -890,9 +817,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
@@ -916,7 +842,6 @@ namespace NS5000
                 sp -= length - 1 - cc;
                 if (sp <= 0)
                     return (0);
-                sp = (int)sp;
                 return (sp);
             }
         }
@@ -924,7 +849,6 @@ namespace NS5000
         public static void HaltAllSlewing()
         {
             byte[] SendCmd = null;
-            Exception e = null;
 
             SendCmd = new byte[256];
             SendCmd[0] = (byte)'#';
@@ -941,9 +865,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
@@ -952,7 +875,6 @@ namespace NS5000
         public static void HaltSlewing(byte cc)
         {
             byte[] SendCmd = null;
-            Exception e = null;
 
             SendCmd = new byte[256];
             SendCmd[0] = (byte)'#';
@@ -968,9 +890,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
@@ -979,7 +900,6 @@ namespace NS5000
         public static void SetSlewRate(byte cc)
         {
             byte[] SendCmd = null;
-            Exception e = null;
 
             SendCmd = new byte[256];
 
@@ -995,9 +915,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
         }
@@ -1005,7 +924,6 @@ namespace NS5000
         public static void MoveTo(byte cc)
         {
             byte[] SendCmd = null;
-            Exception e = null;
 
             SendCmd = new byte[256];
 
@@ -1021,9 +939,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
         }
@@ -1034,7 +951,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             double d;
-            Exception e = null;
 
             SendCmd = new byte[256];
 
@@ -1051,16 +967,14 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
             // An RA reply is read as "HH:MM:SS" or "HH:MM.T" over its first 8 bytes, with no sign.
             d = DMSToDouble(SendCmd, 8, 3, false);
-            double result = d;
-            return result;
+            return d;
         }
         // 获取赤道坐标
         public static double GetTelescopeDec()
@@ -1068,7 +982,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             double d;
-            Exception e = null;
 
             SendCmd = new byte[256];
 
@@ -1085,17 +998,15 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
             // A signed reply of 9 bytes is read as sDD*MM:SS; the '*' and ':' both act only as
             // field separators.
             d = DMSToDouble(SendCmd, 9, 3, true);
-            double result = d;
-            return result;
+            return d;
         }
 
 
@@ -1104,7 +1015,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             double d;
-            Exception e = null;
 
             SendCmd = new byte[256];
 
@@ -1121,15 +1031,13 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
             d = DMSToDouble(SendCmd, 9, 3, true);
-            double result = d;
-            return result;
+            return d;
         }
 
         public static double GetTelescopeAzimuth()
@@ -1137,7 +1045,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             double d;
-            Exception e = null;
 
             SendCmd = new byte[256];
 
@@ -1154,17 +1061,15 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
             // Azimuth is parsed unsigned over 9 bytes, so three whole-degree digits fit as
             // "DDD*MM:SS".
             d = DMSToDouble(SendCmd, 9, 3, false);
-            double result = d;
-            return result;
+            return d;
         }
 
         public static double GetLocalSidereal()
@@ -1172,7 +1077,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             double d;
-            Exception e = null;
 
             SendCmd = new byte[256];
 
@@ -1189,14 +1093,12 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
             d = DMSToDouble(SendCmd, 8, 3, false);
-            double result = d;
-            return result;
+            return d;
         }
 
 
@@ -1214,7 +1116,6 @@ namespace NS5000
             int n0;
             double n1;
             byte cc;
-            Exception e = null;
 
             // Worked number: -5.5 gives ":SG-05.5#". Only one tenth digit is sent, so 0.25 h goes
             // out as ".2" (12 min) and anything finer is truncated.
@@ -1256,9 +1157,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
@@ -1280,7 +1180,6 @@ namespace NS5000
             // ToDMS fills the fixed "HH:MM:SS" template in place, writing two digits at offsets 4,
             // 7 and 10 (p is 0 without a sign), so the colons at 5 and 8 stay where the template
             // put them.
-            Exception e = null;
 
             if (nn < 0.0 || nn >= 24.0)
                 return (false);
@@ -1309,9 +1208,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
             if (cc == '1')
@@ -1328,7 +1226,6 @@ namespace NS5000
             byte[] SendCmd = null;
             byte[] SendDate = null;
             byte cc, cd;
-            Exception e = null;
 
             SendCmd = new byte[256];
 
@@ -1377,9 +1274,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
@@ -1399,7 +1295,6 @@ namespace NS5000
             double d;
             int n0;
             byte cc;
-            Exception e = null;
 
             if (nn < -180.0 || nn > 180.0)
                 return (false);
@@ -1442,9 +1337,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
@@ -1461,7 +1355,6 @@ namespace NS5000
         {
             byte[] SendCmd = null;
             byte cc;
-            Exception e = null;
 
             if ((nn < -90.0) || (nn > 90.0))
                 return (false);
@@ -1490,9 +1383,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
@@ -1510,7 +1402,6 @@ namespace NS5000
         {
             byte[] SendCmd = null;
             byte cc;
-            Exception e = null;
 
             if ((nn < -90.0) || (nn > 90.0))
                 return (false);
@@ -1542,9 +1433,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
@@ -1561,7 +1451,6 @@ namespace NS5000
         {
             byte[] SendCmd = null;
             byte cc;
-            Exception e = null;
 
             if ((nn < 0) || (nn >= 24))
                 return (false);
@@ -1590,9 +1479,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
             if (cc == '1')
@@ -1608,7 +1496,6 @@ namespace NS5000
         public static bool MotorDrive(bool st)
         {
             byte[] SendCmd = null;
-            Exception e = null;
 
             SendCmd = new byte[256];
             if (st == true)
@@ -1632,9 +1519,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
             // Returns the requested state as it was sent; nothing is read back from the device.
@@ -1646,7 +1532,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             double d;
-            Exception e = null;
 
             SendCmd = new byte[256];
             SendCmd[0] = (byte)':';
@@ -1662,17 +1547,15 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
             // Only the first 7 bytes are parsed with a sign and two fields, so the result is in
             // the device's own sign convention and is not mapped back from the 0-360 form
             // SetLongitude sends.
             d = DMSToDouble(SendCmd, 7, 2, true);
-            double result = d;
-            return result;
+            return d;
         }
 
         public static double GetLatitude()
@@ -1680,7 +1563,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             double d;
-            Exception e = null;
             SendCmd = new byte[256];
             SendCmd[0] = (byte)':';
             SendCmd[1] = (byte)'G';
@@ -1695,15 +1577,13 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
             d = DMSToDouble(SendCmd, 6, 2, true);
-            double result = d;
-            return result;
+            return d;
         }
 
         public static double GetUTCOffset()
@@ -1711,7 +1591,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             double d;
-            Exception e = null;
             SendCmd = new byte[256];
             SendCmd[0] = (byte)':';
             SendCmd[1] = (byte)'G';
@@ -1726,17 +1605,15 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
             // The full reply length is parsed, with the hours and a tenths field, so "+05.5" or
             // "-05" gives the offset in hours; only the first three integer digits are used.
             d = DMSToDouble(SendCmd, length, 2, true);
-            double result = d;
-            return result;
+            return d;
         }
 
         public static string GetProductName()
@@ -1744,7 +1621,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             string s = null;
-            Exception e = null;
             SendCmd = new byte[256];
             SendCmd[0] = (byte)':';
             SendCmd[1] = (byte)'G';
@@ -1760,17 +1636,15 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
             // Only the reply before the '#' is decoded.
             SendCmd[length] = 0;
             s = Encoding.ASCII.GetString(SendCmd, 0, length);
-            string result = s;
-            return result;
+            return s;
         }
 
         public static string GetProductVersion()
@@ -1778,7 +1652,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             string s = null;
-            Exception e = null;
             SendCmd = new byte[256];
             SendCmd[0] = (byte)':';
             SendCmd[1] = (byte)'G';
@@ -1794,16 +1667,14 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
             SendCmd[length] = 0;
             s = Encoding.ASCII.GetString(SendCmd, 0, length);
-            string result = s;
-            return result;
+            return s;
         }
 
         /*======================以下是NS5000的扩展命令=========================*/
@@ -1813,7 +1684,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             string s = null;
-            Exception e = null;
             SendCmd = new byte[256];
             SendCmd[0] = (byte)':';
             SendCmd[1] = (byte)'=';
@@ -1830,16 +1700,14 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
             SendCmd[length] = 0;
             s = Encoding.ASCII.GetString(SendCmd, 0, length);
-            string result = s;
-            return result;
+            return s;
         }
 
         //* 功能： NS5000软件版本
@@ -1852,7 +1720,6 @@ namespace NS5000
             byte sch;
             int[] c = null;
             int j, k;
-            Exception e = null;
 
             c = null;
 
@@ -1872,9 +1739,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
@@ -1907,8 +1773,7 @@ namespace NS5000
             for (j = 0; j < n; j++)
                 m = m * 256 + c[j];
 
-            int result = m;
-            return result;
+            return m;
         }
 
         // 功能：获取对准速度
@@ -1918,7 +1783,6 @@ namespace NS5000
         {
             byte[] SendCmd = null;
             int length;
-            Exception e = null;
 
             SendCmd = new byte[256];
             SendCmd[0] = (byte)':';
@@ -1937,9 +1801,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
@@ -1954,7 +1817,6 @@ namespace NS5000
         public static void NS_AlignmentSet(byte cc)
         {
             byte[] SendCmd = null;
-            Exception e = null;
             SendCmd = new byte[256];
 
             SendCmd[0] = (byte)':';
@@ -1975,9 +1837,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
             Thread.Sleep(1000);
@@ -1991,7 +1852,6 @@ namespace NS5000
         {
             byte[] SendCmd = null;
             byte p;
-            Exception e = null;
             SendCmd = new byte[256];
             if (st == true)
             {
@@ -2013,9 +1873,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
             Monitor.Exit(Sprt);
             return (st);
@@ -2029,7 +1888,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             int rt;
-            Exception e = null;
             SendCmd = new byte[256];
 
             // The leading '#' ends any command the device may be partly holding, as in the halt
@@ -2050,15 +1908,13 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
             rt = HEXToInt(SendCmd, 0, 8);
-            int result = rt;
-            return result;
+            return rt;
         }
 
 
@@ -2070,7 +1926,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             int rt;
-            Exception e = null;
             SendCmd = new byte[256];
             SendCmd[0] = (byte)'#';
             SendCmd[1] = (byte)':';
@@ -2089,15 +1944,13 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
             rt = HEXToInt(SendCmd, 0, 4);
-            int result = rt;
-            return result;
+            return rt;
         }
 
         // 功能：设置数字电势器开度
@@ -2146,7 +1999,6 @@ namespace NS5000
         {
             byte[] SendCmd = null;
             int length, value;
-            Exception e = null;
             SendCmd = new byte[256];
             SendCmd[0] = (byte)'#';
             SendCmd[1] = (byte)':';
@@ -2165,9 +2017,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
 
@@ -2186,7 +2037,6 @@ namespace NS5000
         {
             byte[] SendCmd = null;
             int length;
-            Exception e = null;
 
             SendCmd = new byte[256];
             SendCmd[0] = (byte)'#';
@@ -2204,9 +2054,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
             Monitor.Exit(Sprt);
@@ -2268,7 +2117,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             int rt;
-            Exception e = null;
             SendCmd = new byte[256];
             SendCmd[0] = (byte)'#';
             SendCmd[1] = (byte)':';
@@ -2286,9 +2134,8 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
 
@@ -2296,8 +2143,7 @@ namespace NS5000
             // The first four reply bytes are read as hex; parsing stops early at a non-hex byte,
             // so a shorter reply still parses.
             rt = HEXToInt(SendCmd, 0, 4);
-            int result = rt;
-            return result;
+            return rt;
         }
 
         // 功能：设置赤经向西回差
@@ -2347,7 +2193,6 @@ namespace NS5000
             byte[] SendCmd = null;
             int length;
             int rt;
-            Exception e = null;
             SendCmd = new byte[256];
             SendCmd[0] = (byte)'#';
             SendCmd[1] = (byte)':';
@@ -2365,16 +2210,14 @@ namespace NS5000
             }
             catch (Exception err)
             {
-                e = err;
                 Monitor.Exit(Sprt);
-                throw e;
+                throw err;
             }
 
 
             Monitor.Exit(Sprt);
             rt = HEXToInt(SendCmd, 0, 4);
-            int result = rt;
-            return result;
+            return rt;
         }
 
         // 功能：设置赤纬向北

@@ -50,7 +50,6 @@ namespace ASCOMDriver
         {
             // Every raw-command method throws, so clients get the not-implemented HResult and no
             // reply.
-            string text1 = null;
             throw new MethodNotImplementedException("CommandString");
         }
 
@@ -60,25 +59,22 @@ namespace ASCOMDriver
         /// </summary>
         private void ReleaseRates()
         {
-            IDisposable disposable1;
-            IDisposable disposable2;
-            IDisposable disposable3;
             IDisposable disposable = this.m_TrackingRates as IDisposable;
             if (disposable != null)
             {
                 disposable.Dispose();
             }
-            disposable1 = this.m_AxisRates[0] as IDisposable;
+            IDisposable disposable1 = this.m_AxisRates[0] as IDisposable;
             if (disposable1 != null)
             {
                 disposable1.Dispose();
             }
-            disposable2 = this.m_AxisRates[1] as IDisposable;
+            IDisposable disposable2 = this.m_AxisRates[1] as IDisposable;
             if (disposable2 != null)
             {
                 disposable2.Dispose();
             }
-            disposable3 = this.m_AxisRates[2] as IDisposable;
+            IDisposable disposable3 = this.m_AxisRates[2] as IDisposable;
             if (disposable3 != null)
             {
                 disposable3.Dispose();
@@ -155,11 +151,7 @@ namespace ASCOMDriver
         /// </summary>
         private static void RegUnregASCOM(bool bRegister)
         {
-            Profile profile1=null;
-            Exception exception1;
-            Exception exception2=null;
-            exception1 = null;
-            profile1 = new ProfileClass();
+            Profile profile1 = new ProfileClass();
             profile1.DeviceTypeV = "Telescope";
             try
             {
@@ -172,10 +164,9 @@ namespace ASCOMDriver
                     profile1.Unregister(m_DriverInfo);
                 }
             }
-            catch (Exception exception3)
+            catch (Exception exception)
             {
-                exception2 = exception3;
-                MessageBox.Show(exception2.ToString());
+                MessageBox.Show(exception.ToString());
             }
             // The profile's COM object is always released, even if registration failed, and errors
             // from the release are discarded.
@@ -183,12 +174,9 @@ namespace ASCOMDriver
             {
                 Marshal.ReleaseComObject(profile1);
             }
-            catch (Exception exception4)
+            catch (Exception)
             {
-                exception1 = exception4;
-                exception1.ToString();
             }
-            profile1 = null;
         }
 
         /// <summary>
@@ -379,8 +367,7 @@ namespace ASCOMDriver
         {
             get
             {
-                bool flag2 = false;
-                return flag2;
+                return false;
             }
         }
 
@@ -388,10 +375,7 @@ namespace ASCOMDriver
         {
             get
             {
-                bool flag1;
-                flag1 = this.DrvH.Park;
-
-                return flag1;
+                return this.DrvH.Park;
             }
         }
 
@@ -399,12 +383,9 @@ namespace ASCOMDriver
         {
             get
             {
-                double num1;
                 // 180 is added to the driver's azimuth with no wrap. A driver value above 180
                 // gives a result above 360, for example 200 gives 380.
-                num1 = this.DrvH.GetAzimuth() + 180.0;
-
-                return num1;
+                return this.DrvH.GetAzimuth() + 180.0;
             }
         }
 
@@ -544,19 +525,15 @@ namespace ASCOMDriver
         {
             get
             {
-                bool flag1;
-                flag1 = this.DrvH.Connected;
-                return flag1;
+                return this.DrvH.Connected;
             }
             // Setting true throws IOException when Connect returns false. Setting false calls
             // DisconnectEnd without checking the current state.
             set
             {
-                bool flag1;
                 if (value)
                 {
-                    flag1 = this.DrvH.Connect();
-                    if (!flag1)
+                    if (!this.DrvH.Connect())
                     {
                         throw new IOException("can't connect to telescope");
                     }
@@ -572,9 +549,7 @@ namespace ASCOMDriver
         {
             get
             {
-                double num1;
-                num1 = this.DrvH.Declination;
-                return num1;
+                return this.DrvH.Declination;
             }
         }
 
@@ -582,9 +557,7 @@ namespace ASCOMDriver
         {
             get
             {
-                double num1;
-                num1 = 0.0;
-                return num1;
+                return 0.0;
             }
             set
             {
@@ -596,9 +569,7 @@ namespace ASCOMDriver
         {
             get
             {
-                string text1;
-                text1 = m_Description;
-                return text1;
+                return m_Description;
             }
         }
 
@@ -618,9 +589,7 @@ namespace ASCOMDriver
         {
             get
             {
-                string text1;
-                text1 = m_DriverInfo;
-                return text1;
+                return m_DriverInfo;
             }
         }
 
@@ -628,9 +597,7 @@ namespace ASCOMDriver
         {
             get
             {
-                string text1;
-                text1 = m_DriverVersion;
-                return text1;
+                return m_DriverVersion;
             }
         }
 
@@ -673,9 +640,7 @@ namespace ASCOMDriver
         {
             get
             {
-                short num1;
-                num1 = 2;
-                return num1;
+                return 2;
             }
         }
 
@@ -683,9 +648,7 @@ namespace ASCOMDriver
         {
             get
             {
-                bool flag1;
-                flag1 = this.DrvH.IsPulseGuiding;
-                return flag1;
+                return this.DrvH.IsPulseGuiding;
             }
         }
 
@@ -693,9 +656,7 @@ namespace ASCOMDriver
         {
             get
             {
-                string text1;
-                text1 = m_Name;
-                return text1;
+                return m_Name;
             }
         }
 
@@ -703,9 +664,7 @@ namespace ASCOMDriver
         {
             get
             {
-                double num1;
-                num1 = this.DrvH.RightAscension;
-                return num1;
+                return this.DrvH.RightAscension;
             }
         }
 
@@ -713,9 +672,7 @@ namespace ASCOMDriver
         {
             get
             {
-                double num1;
-                num1 = 0.0;
-                return num1;
+                return 0.0;
             }
             set
             {
@@ -746,9 +703,7 @@ namespace ASCOMDriver
         {
             get
             {
-                double num1;
-                num1 = this.DrvH.LocalSiderealTime();
-                return num1;
+                return this.DrvH.LocalSiderealTime();
             }
         }
 
@@ -814,10 +769,7 @@ namespace ASCOMDriver
         {
             get
             {
-                bool flag1;
-                flag1 = this.DrvH.Moving;
-
-                return flag1;
+                return this.DrvH.Moving;
             }
         }
 
@@ -825,9 +777,7 @@ namespace ASCOMDriver
         {
             get
             {
-                short num1;
-                num1 = 0;
-                return num1;
+                return 0;
             }
             set
             {
@@ -843,8 +793,7 @@ namespace ASCOMDriver
         {
             get
             {
-                double num1;
-                num1 = this.DrvH.GetTargetDec();
+                double num1 = this.DrvH.GetTargetDec();
                 if ((num1 < -90.0) || (num1 > 90.0))
                 {
                     throw new InvalidValueException("TargetDeclination");
@@ -865,8 +814,7 @@ namespace ASCOMDriver
         {
             get
             {
-                double num2;
-                num2 = this.DrvH.GetTargetRA();
+                double num2 = this.DrvH.GetTargetRA();
                 // Hours from 0 to 24 are accepted inclusive, so both 0 and 24 pass.
                 if ((num2 < 0.0) || (num2 > 24.0))
                 {
@@ -891,9 +839,7 @@ namespace ASCOMDriver
         {
             get
             {
-                bool flag1;
-                flag1 = true;
-                return flag1;
+                return true;
             }
             set
             {
@@ -917,9 +863,7 @@ namespace ASCOMDriver
         {
             get
             {
-                ITrackingRates rates1;
-                rates1 = this.m_TrackingRates;
-                return rates1;
+                return this.m_TrackingRates;
             }
         }
 
@@ -930,9 +874,7 @@ namespace ASCOMDriver
         {
             get
             {
-                DateTime time1;
-                time1 = DateTime.UtcNow;
-                return time1;
+                return DateTime.UtcNow;
             }
             set
             {

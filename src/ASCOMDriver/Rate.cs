@@ -37,9 +37,7 @@ namespace ASCOMDriver
         {
             get
             {
-                double num = this.m_dMaximum;
-
-                return num;
+                return this.m_dMaximum;
             }
             set
             {
@@ -51,9 +49,7 @@ namespace ASCOMDriver
         {
             get
             {
-                double num = this.m_dMinimum;
-
-                return num;
+                return this.m_dMinimum;
             }
             set
             {

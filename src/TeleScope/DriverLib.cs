@@ -503,8 +503,7 @@ namespace TeleScope
         {
             get
             {
-                double dec = m_Dec;
-                return dec;
+                return m_Dec;
             }
         }
 
@@ -515,8 +514,7 @@ namespace TeleScope
         {
             get
             {
-                double ra = m_RA;
-                return ra;
+                return m_RA;
             }
         }
 
@@ -527,8 +525,7 @@ namespace TeleScope
         {
             get
             {
-                double az = m_Azimuth;
-                return az;
+                return m_Azimuth;
             }
         }
 
@@ -539,8 +536,7 @@ namespace TeleScope
         {
             get
             {
-                double alt = m_Altitude;
-                return alt;
+                return m_Altitude;
             }
         }
 
@@ -551,8 +547,7 @@ namespace TeleScope
         {
             get
             {
-                bool ret = false;
-                return ret;
+                return false;
             }
         }
 
@@ -566,8 +561,7 @@ namespace TeleScope
                 // The rate is kept in multiples of the sidereal rate, which turns one degree in
                 // 239.34469444444446 seconds; the getter gives degrees a second and the setter
                 // takes them.
-                double ret = GuideRateRA / 239.34469444444446;
-                return ret;
+                return GuideRateRA / 239.34469444444446;
             }
             set
             {
@@ -582,8 +576,7 @@ namespace TeleScope
         {
             get
             {
-                double ret = GuideRateDec / 239.34469444444446;
-                return ret;
+                return GuideRateDec / 239.34469444444446;
             }
             set
             {
@@ -829,7 +822,6 @@ namespace TeleScope
         /// </summary>
         public void DisconnectEnd()
         {
-            Exception errorEnd = null;
             ToSiderealDrive();
             ResetDecMotor();
             if (m_Connected == true)
@@ -843,8 +835,7 @@ namespace TeleScope
                 }
                 catch (Exception err)
                 {
-                    errorEnd = err;
-                    string msg = errorEnd.Message;
+                    string msg = err.Message;
                     NS5000.NS5000Ctrl.Close();
                 }
                 m_Connected = false;
@@ -859,7 +850,6 @@ namespace TeleScope
         /// </summary>
          public void Disconnect()
         {
-            Exception errorEnd = null;
             ToSiderealDrive();
             ResetDecMotor();
             if (m_Connected == true)
@@ -871,8 +861,7 @@ namespace TeleScope
                 }
                 catch (Exception err)
                 {
-                    errorEnd = err;
-                    string msg = errorEnd.Message;
+                    string msg = err.Message;
                     NS5000.NS5000Ctrl.Close();
                 }
                 m_Connected = false;
@@ -885,7 +874,6 @@ namespace TeleScope
         /// </summary>
         public void AbortMove()
         {
-            Exception err = null;
             if (m_Connected == false)
             {
                 MessageWarning("接続していません。");
@@ -897,9 +885,8 @@ namespace TeleScope
                 NS5000.NS5000Ctrl.HaltAllSlewing();
                 NS5000.NS5000Ctrl.HaltAllSlewing();
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
             m_Slewing = false;
@@ -926,9 +913,8 @@ namespace TeleScope
                     NS5000.NS5000Ctrl.Sync();
                     m_LongitudeShifted = false;
                 }
-                catch (Exception err2)
+                catch (Exception err)
                 {
-                    err = err2;
                     string msg = err.Message;
                 }
             }
@@ -1033,7 +1019,6 @@ namespace TeleScope
             Monitor.Enter(timer);
             timer.Change(-1, -1);
             m_InvertCheck = false;
-            Exception errorSync = null;
             try
             {
                 NS5000.NS5000Ctrl.SetTargetRA(RA);
@@ -1042,8 +1027,7 @@ namespace TeleScope
             }
             catch (Exception err)
             {
-                errorSync = err;
-                string msg = errorSync.Message;
+                string msg = err.Message;
                 // The local state is left as the controller has it, and the user is told.
                 timer.Change(500, timerPeriod);
                 Monitor.Exit(timer);
@@ -1265,7 +1249,6 @@ namespace TeleScope
                 case (int)TelescopeSpeed.Middle: btspd = (byte)'M'; break;
                 case (int)TelescopeSpeed.Fast: btspd = (byte)'S'; break;
             }
-            Exception err = null;
             try
             {
                 // Fast ('S') halts all motion instead of moving. It also restarts the
@@ -1282,9 +1265,8 @@ namespace TeleScope
                     NS5000.NS5000Ctrl.MoveTo(btdir);
                 }
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
         }
@@ -1337,7 +1319,6 @@ namespace TeleScope
                 case (int)TelescopeSpeed.Middle: btspd = (byte)'M'; break;
                 case (int)TelescopeSpeed.Fast: btspd = (byte)'S'; break;
             }
-            Exception err = null;
             try
             {
                 if (btspd == (byte)'S')
@@ -1352,9 +1333,8 @@ namespace TeleScope
                     NS5000.NS5000Ctrl.MoveTo(btdir);
                 }
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
         }
@@ -1378,7 +1358,6 @@ namespace TeleScope
         /// <param name="mode"></param>
         public void Parking(bool mode)
         {
-            Exception err = null;
             if (m_Connected == false)
             {
                 MessageWarning("接続していません。");
@@ -1397,9 +1376,8 @@ namespace TeleScope
                     SiderealDrive(false);
                 }
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
         }
@@ -1411,7 +1389,6 @@ namespace TeleScope
         public void GoToPark()
         {
             ValueType ut = null;
-            Exception err = null;
             double dec, ra;
             try
             {
@@ -1419,9 +1396,8 @@ namespace TeleScope
             ra = Utility.ToRightAscension(ut, Mypro.HomeAzi, Mypro.HomeAlt);
             dec = Utility.ToDeclination(ut, Mypro.HomeAzi, Mypro.HomeAlt);
             }
-            catch(Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
                 return;
             }
@@ -1488,7 +1464,6 @@ namespace TeleScope
                     ctime = time + m_CorrectRA;
                     break;
             }
-            Exception err = null;
             try
             {
                 NS5000.NS5000Ctrl.SetSlewRate((byte)'G');
@@ -1498,36 +1473,31 @@ namespace TeleScope
                 System.Threading.Thread.Sleep(Math.Max(ctime, 0));
                 NS5000.NS5000Ctrl.HaltSlewing(btdir);
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
         }
 
         public double GetCurrentRA()
         {
-            double ra = m_RA;
-            return ra;
+            return m_RA;
         }
 
         public double GetCurrentDec()
         {
-            double dec = m_Dec;
-            return dec;
+            return m_Dec;
         }
 
 
         public double GetAzimuth()
         {
-            double az = m_Azimuth;
-            return az;
+            return m_Azimuth;
         }
 
         public double GetAltitude()
         {
-            double alt = m_Altitude;
-            return alt;
+            return m_Altitude;
         }
 
         public void SetTargetRA(double RA)
@@ -1537,8 +1507,7 @@ namespace TeleScope
 
         public double GetTargetRA()
         {
-            double ra = m_TargetRA;
-            return ra;
+            return m_TargetRA;
         }
 
         public void SetTargetDec(double Dec)
@@ -1548,8 +1517,7 @@ namespace TeleScope
 
         public double GetTargetDec()
         {
-            double dec = m_TargetDec;
-            return dec;
+            return m_TargetDec;
 
         }
 
@@ -1564,38 +1532,33 @@ namespace TeleScope
 
         public void SetSiteLongitude(double Lo)
         {
-            Exception err = null;
             try
             {
                 m_SiteLongitude = Lo;
                 Utility.Longitude = Lo;
                 NS5000.NS5000Ctrl.SetLongitude(Lo);
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 throw err;
             }
         }
 
         public double GetSiteLongitude()
         {
-            double lo = m_SiteLongitude;
-            return lo;
+            return m_SiteLongitude;
         }
 
         public void SetSiteLatitude(double La)
         {
-            Exception err = null;
             try
             {
                 m_SiteLatitude = La;
                 Utility.Latitude = La;
                 NS5000.NS5000Ctrl.SetLatitude(La);
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 throw err;
             }
         }
@@ -1617,20 +1580,17 @@ namespace TeleScope
 
         public double GetApertureArea()
         {
-            double ret = m_Aperturearea;
-            return ret;
+            return m_Aperturearea;
         }
 
         public double GetApertureDiameter()
         {
-            double ret = m_Aperturediameter;
-            return ret;
+            return m_Aperturediameter;
         }
 
         public double GetFocalLength()
         {
-            double ret = m_Focallength;
-            return ret;
+            return m_Focallength;
         }
 
         public void SetApertureArea(double value)
@@ -1884,7 +1844,6 @@ namespace TeleScope
                 isht = iRA;
                 iResid = iDec - iRA;
             }
-            Exception err = null;
             try
             {
                 NS5000.NS5000Ctrl.SetSlewRate((byte)'C');
@@ -1898,9 +1857,8 @@ namespace TeleScope
                 // single-axis halt was missed.
                 NS5000.NS5000Ctrl.HaltAllSlewing();
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 NS5000.NS5000Ctrl.HaltAllSlewing();
                 string msg = err.Message;
             }
@@ -2099,15 +2057,13 @@ namespace TeleScope
                     default:
                         return;
                 }
-                Exception err = null;
                 try
                 {
                     NS5000.NS5000Ctrl.NS_SetRA05(rn);
                     m_Tracking_Mode = mode;
                 }
-                catch (Exception err2)
+                catch (Exception err)
                 {
-                    err = err2;
                     string msg = err.Message;
                 }
             }
@@ -2145,14 +2101,12 @@ namespace TeleScope
                 case (int)TelescopeSpeed.Fast: btspd = (byte)'S'; break;
                 default: btspd = (byte)'G'; break;
             }
-            Exception err = null;
             try
             {
                 NS5000.NS5000Ctrl.SetSlewRate(btspd);
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
         }
@@ -2177,14 +2131,12 @@ namespace TeleScope
             if (mt < m_GuideInterval) return;  //wait for the guide interval
 
             m_Guide = true;
-            Exception err = null;
             try
             {
                 NS5000.NS5000Ctrl.SetSlewRate((byte)'G');
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
         }
@@ -2192,14 +2144,12 @@ namespace TeleScope
         public int GetRABacklash()
         {
             int n;
-            Exception err = null;
             try
             {
                 n = NS5000.NS5000Ctrl.NS_GetRABacklash();
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
                 throw;
             }
@@ -2209,14 +2159,12 @@ namespace TeleScope
         public int GetDecBacklash()
         {
             int n;
-            Exception err = null;
             try
             {
                 n = NS5000.NS5000Ctrl.NS_GetDecBacklash();
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
                 throw;
             }
@@ -2225,14 +2173,12 @@ namespace TeleScope
 
         public void SetRABacklash(int n)
         {
-            Exception err = null;
             try
             {
                 NS5000.NS5000Ctrl.NS_SetRABacklash(n);
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
                 throw;
             }
@@ -2240,14 +2186,12 @@ namespace TeleScope
 
         public void SetDecBacklash(int n)
         {
-            Exception err = null;
             try
             {
                 NS5000.NS5000Ctrl.NS_SetDecBacklash(n);
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
                 throw;
             }
@@ -2286,14 +2230,12 @@ namespace TeleScope
         public double SideRealNS()
         {
             double ret;
-            Exception err = null;
             try
             {
                 ret = NS5000.NS5000Ctrl.GetLocalSidereal();
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
                 ret = 0.0;
             }
@@ -2307,16 +2249,14 @@ namespace TeleScope
         public double SideRealPC()
         {
             double ret;
-            Exception err = null;
             ValueType ct;
             try
             {
                 ct = GetCurrentUT();
                 ret = Utility.LocalSiderealTime(ct);
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
                 ret = 0.0;
             }
@@ -2328,15 +2268,13 @@ namespace TeleScope
         /// </summary>
         private void ToSiderealDrive()
         {
-            Exception err = null;
             try
             {
                 NS5000.NS5000Ctrl.HaltAllSlewing();
                 NS5000.NS5000Ctrl.HaltAllSlewing();
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
             m_Slewing = false;
@@ -2348,7 +2286,6 @@ namespace TeleScope
         /// <param name="st"></param>
         private void SiderealDrive(bool st)
         {
-            Exception err = null;
             try
             {
                 NS5000.NS5000Ctrl.HaltAllSlewing();
@@ -2360,9 +2297,8 @@ namespace TeleScope
                 else
                     NS5000.NS5000Ctrl.MotorDrive(st);
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
         }
@@ -2465,15 +2401,13 @@ namespace TeleScope
         /// <param name="dt"></param>
         private void SetTime(DateTime dt)
         {
-            Exception err = null;
             try
             {
                 NS5000.NS5000Ctrl.SetUTCOffset(m_Timezone);
                 NS5000.NS5000Ctrl.SetLocalTime(dt);
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 throw err;
             }
         }
@@ -2484,7 +2418,6 @@ namespace TeleScope
         private void SetInitialPosition()
         {
             ValueType dt = null;
-            Exception errsync = null;
             m_Slewing = false;
             m_Guide = false;
             m_TickTime = System.Environment.TickCount & int.MaxValue;
@@ -2498,15 +2431,13 @@ namespace TeleScope
             GuideRateDec = Mypro.GuideRateDec;
             WRA = 15.041068732925748 * Mypro.RACenteringRate;
             WDec = 15.041068732925748 * Mypro.DecCenteringRate;
-            Exception err = null;
             //Acquisition of Dec motor polarity
             try
             {
                 m_DecMotor = NS5000.NS5000Ctrl.NS_GetDecMotor();
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
             try
@@ -2526,10 +2457,9 @@ namespace TeleScope
                 else
                     SiderealDrive(true);
             }
-            catch (Exception errset)
+            catch (Exception err)
             {
-                errsync = errset;
-                string msg = errsync.Message;
+                string msg = err.Message;
             }
         }
 
@@ -2541,19 +2471,15 @@ namespace TeleScope
             ValueType dt = null;
             bool ret1;
             bool bAfterSlewing;
-            Exception errGet;
-            Exception errEquatorial = null;
-            errGet = null;
             dt = GetCurrentUT();
             try
             {
                 m_RA = NS5000.NS5000Ctrl.GetTelescopeRA();
                 m_Dec = NS5000.NS5000Ctrl.GetTelescopeDec();
             }
-            catch (Exception errequ)
+            catch (Exception err)
             {
-                errEquatorial = errequ;
-                string msg = errEquatorial.Message;
+                string msg = err.Message;
             }
             // A slew is treated as finished only after no movement larger than m_RARes/m_DecRes
             // has been seen for m_SettleTime seconds. Each detected movement pushes m_AsyncEndTick
@@ -2567,8 +2493,7 @@ namespace TeleScope
                 }
                 catch (Exception err)
                 {
-                    errGet = err;
-                    string msg = errGet.Message;
+                    string msg = err.Message;
                     ret1 = false;
                 }
                 m_PrevRA = m_RA;
@@ -2613,7 +2538,7 @@ namespace TeleScope
                             m_Noninverted = false;
                     }
                     else
-                        m_Noninverted = (bool)((m_Noninverted == false) ? true : false);
+                        m_Noninverted = !m_Noninverted;
                     if (m_Slewing == false)	//When you stop cancel the target
                         m_InvertCheck = true;
                 }
@@ -2633,7 +2558,6 @@ namespace TeleScope
         /// <param name="state"></param>
         private void TimerProc(Object state)
         {
-            Exception err = null;
             // TryEnter skips a tick while Sync or Goto hold the timer lock or a previous tick is
             // still running. Polls never queue up.
             if (Monitor.TryEnter(timer) == false) return;
@@ -2641,11 +2565,8 @@ namespace TeleScope
             {
                 GetPosition();
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
-                Type err3;
-                err3 = err.GetType();
                 // The lock is released on both exit paths, because an exception from GetPosition
                 // would otherwise leave it held and stop every later poll.
                 Monitor.Exit(timer);
@@ -2658,7 +2579,6 @@ namespace TeleScope
         {
             bool ret;
             uint ver;
-            Exception err = null; ;
             string rret = null;
             ret = false;
             try
@@ -2673,9 +2593,8 @@ namespace TeleScope
                         ret = true;
                 }
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 ret = false;
                 string msg = err.Message;
             }
@@ -2704,7 +2623,6 @@ namespace TeleScope
             double cur, dsi, rad, a;
             double lon = 0;
             ValueType ut = null;
-            Exception err = null;
             ut = GetCurrentUT();
             cur = Utility.LocalSiderealTime(ut);
             // Both offsets are folded into -12..12 hours around the local sidereal time. For
@@ -2748,9 +2666,8 @@ namespace TeleScope
                 NS5000.NS5000Ctrl.Sync();
                 m_LongitudeShifted = true;
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
                 return false;
             }
@@ -2763,16 +2680,14 @@ namespace TeleScope
 
         private void SlewTo(double ra, double dec)
         {
-            Exception err = null;
             try
             {
                 NS5000.NS5000Ctrl.SetTargetRA(ra);
                 NS5000.NS5000Ctrl.SetTargetDec(dec);
                 NS5000.NS5000Ctrl.SlewingTo();
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
         }
@@ -2782,7 +2697,6 @@ namespace TeleScope
             double cur, dsi, rad, a;
             double lon = 0;
             ValueType ut = null;
-            Exception err = null;
             ut = GetCurrentUT();
             cur = Utility.LocalSiderealTime(ut);
             dsi = ra - cur;
@@ -2810,9 +2724,8 @@ namespace TeleScope
                 NS5000.NS5000Ctrl.Sync();
                 m_LongitudeShifted = true;
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
                 return false;
             }
@@ -2821,16 +2734,14 @@ namespace TeleScope
 
         private void SetCurrentCo()
         {
-            Exception err = null;
             try
             {
                 NS5000.NS5000Ctrl.SetTargetRA(m_RA);
                 NS5000.NS5000Ctrl.SetTargetDec(m_Dec);
                 NS5000.NS5000Ctrl.Sync();
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
         }
@@ -2838,7 +2749,6 @@ namespace TeleScope
         private void DecMotor()
         {
             bool dm;
-            Exception err = null;
             try
             {
                 dm = NS5000.NS5000Ctrl.NS_GetDecMotor();
@@ -2858,23 +2768,20 @@ namespace TeleScope
                             NS5000.NS5000Ctrl.NS_SetDecMotor(false);
                 }
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
         }
 
         private void ResetDecMotor()
         {
-            Exception err = null;
             try
             {
                 NS5000.NS5000Ctrl.NS_SetDecMotor(m_DecMotor);
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
         }
@@ -2885,7 +2792,6 @@ namespace TeleScope
         private void SetTrackingRate()
         {
             int tp;
-            Exception err = null;
             m_Tracking_Mode = -1;
             if (m_NS5000 == false) return;
             try
@@ -2906,9 +2812,8 @@ namespace TeleScope
                     default: m_Tracking_Mode = -1; break;
                 }
             }
-            catch (Exception err2)
+            catch (Exception err)
             {
-                err = err2;
                 string msg = err.Message;
             }
         }

@@ -123,7 +123,6 @@ namespace NS5000Z
 		{
 			string[] strs = null;
             string str = null;
-            strs = null;
             int i;
 
             str = label2.Text;

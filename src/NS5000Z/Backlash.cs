@@ -58,11 +58,7 @@ namespace NS5000Z
                     {
                         // Direct disposal of the designer container releases every component added
                         // to it.
-                        IDisposable components = this.components;
-                        if (((IDisposable) components) != null)
-                        {
-                            components.Dispose();
-                        }
+                        this.components.Dispose();
                     }
                 }
                 finally
@@ -174,26 +170,21 @@ namespace NS5000Z
         /// </summary>
         private void Backlash_Load(object sender, EventArgs e)
         {
-            Exception ex=null;
             try
             {
                 // Declination is read first, so if only the right ascension read fails the
                 // declination box is emptied as well.
                 DecBack = DrvH.GetDecBacklash();
-                int num = DecBack;
-                this.numericUpDown1.Text = num.ToString();
+                this.numericUpDown1.Text = DecBack.ToString();
                 RABack = DrvH.GetRABacklash();
-                num = RABack;
-                this.numericUpDown2.Text = num.ToString();
+                this.numericUpDown2.Text = RABack.ToString();
             }
             catch (Exception exception)
             {
-                ex = exception;
                 this.numericUpDown1.Text = "";
                 this.numericUpDown2.Text = "";
                 this.button1.Enabled = false;
-                string message = ex.Message;
-                DrvH.MessageWarning(message);
+                DrvH.MessageWarning(exception.Message);
             }
         }
 
@@ -203,7 +194,6 @@ namespace NS5000Z
         /// </summary>
         private void button1_Click(object sender, EventArgs e)
         {
-            Exception ex=null;
             try
             {
                 // Convert.ToInt32 rounds the decimal to the nearest integer, with halves going to
@@ -215,9 +205,7 @@ namespace NS5000Z
             }
             catch (Exception exception)
             {
-                ex = exception;
-                string message = ex.Message;
-                DrvH.MessageWarning(message);
+                DrvH.MessageWarning(exception.Message);
                 return;
             }
             this.DialogResult = DialogResult.OK;

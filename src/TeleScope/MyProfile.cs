@@ -25,9 +25,8 @@ namespace TeleScope {
                     mp = serializer.Deserialize(filestream) as MyProfile;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Type t = ex.GetType();
                 // Defaults are applied only when reading fails; fields not listed here keep
                 // whatever mp already held.
                 mp.PortName = "COM1";
@@ -95,9 +94,8 @@ namespace TeleScope {
                     serializer.Serialize(filestream, mp);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Type t = ex.GetType();
             }
         }
 

@@ -118,8 +118,7 @@ namespace TeleScope {
 
         public static double LocalSiderealTime(ValueType ut)
         {
-            double ret = ToLocalSiderealTime(ut,Longitude);
-            return ret;
+            return ToLocalSiderealTime(ut,Longitude);
         }
 
         /// <summary>

@@ -840,7 +840,7 @@ namespace TeleScope
                 }
                 m_Connected = false;
             }
-            timer.Change(-1, -1);
+            timer.Change(Timeout.Infinite, Timeout.Infinite);
             m_COM = false;
             raise_ConnectHandler(this, false, true);
         }
@@ -866,7 +866,7 @@ namespace TeleScope
                 }
                 m_Connected = false;
             }
-            timer.Change(-1, -1);
+            timer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         /// <summary>
@@ -1017,7 +1017,7 @@ namespace TeleScope
             // flip m_Noninverted between the controller sync and the local state update. The
             // period is restored with a 500 ms first delay.
             Monitor.Enter(timer);
-            timer.Change(-1, -1);
+            timer.Change(Timeout.Infinite, Timeout.Infinite);
             m_InvertCheck = false;
             try
             {
@@ -1134,7 +1134,7 @@ namespace TeleScope
                 if (returnValue == DialogResult.Yes) //Non-Inverting
                 {
                     Monitor.Enter(timer);
-                    timer.Change(-1, -1);
+                    timer.Change(Timeout.Infinite, Timeout.Infinite);
                     bool ret1 = NotReversing(RA);
                     if (ret1 == false) SetCurrentCo();
                     SlewTo(RA, Dec);
@@ -1144,7 +1144,7 @@ namespace TeleScope
                     if (returnValue == DialogResult.OK || returnValue == DialogResult.No) /// No-Inverting
                     {
                         Monitor.Enter(timer);
-                        timer.Change(-1, -1);
+                        timer.Change(Timeout.Infinite, Timeout.Infinite);
                         if (m_Noninverted == true)
                         {
                             if (Reversing(RA) == false)
@@ -1166,7 +1166,7 @@ namespace TeleScope
                 if ((m_ForceSOP & 2) != 0 || m_ForkMount == true)  /// ForceSOP
                 {
                     Monitor.Enter(timer);
-                    timer.Change(-1, -1);
+                    timer.Change(Timeout.Infinite, Timeout.Infinite);
                     bool ret1 = NotReversing(RA);
                     if (ret1 == false) SetCurrentCo();
                     SlewTo(RA, Dec);
@@ -1176,7 +1176,7 @@ namespace TeleScope
                     if (m_Noninverted == true)  ///Non-Inverted   //opt
                     {
                         Monitor.Enter(timer);
-                        timer.Change(-1, -1);
+                        timer.Change(Timeout.Infinite, Timeout.Infinite);
                         bool ret1 = NotReversing(RA);
                         if (ret1 == false) SetCurrentCo();
                         SlewTo(RA, Dec);
@@ -1185,7 +1185,7 @@ namespace TeleScope
                     else                        /// NonInverted off
                     {
                         Monitor.Enter(timer);
-                        timer.Change(-1, -1);
+                        timer.Change(Timeout.Infinite, Timeout.Infinite);
                         SetCurrentCo();
                         SlewTo(RA, Dec);
                     }
